@@ -1,4 +1,3 @@
-using JALRIVIA.DataCollection;
 using System;
 using System.Windows.Forms;
 

@@ -275,7 +275,7 @@ namespace ConfRadio
 
                     case "ForwardErrorCorrection":
                         rpd = new RadioPropertyDecriptor(pd);
-                        NorriZo task = new ADL();
+                        PacificCrest task = new ADL();
                         rpd.IsUserReadOnly = (task.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off);
                         propertyDescriptorCollection.Add(rpd);
                         break;

@@ -332,7 +332,7 @@ namespace ConfRadio
         protected override void ComputeSummary(State state)
         {
             summary.Clear();
-            summary.Add(Summary.EndOfTest);
+            summary.Add(Resources.Summary.EndOfTest);
         }
 
         #endregion

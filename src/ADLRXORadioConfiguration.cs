@@ -491,11 +491,11 @@ namespace ConfRadio
 					{						
 						// An Rx radio reads only the RX half, so the step ends after stage Count.
 						// Any other type runs 2*Count stages to cover TX as well.
-						return CurrentRequestStage<frequencies.Count?ResponseStatus.OK_NEXTSTAGE:ResponseStatus.OK;
+						return CurrentRequestStage<frequencies.Count?ResponseStatus.NEXTSTAGE:ResponseStatus.OK;
 					}
 					else
 					{						
-						return CurrentRequestStage<2*frequencies.Count?ResponseStatus.OK_NEXTSTAGE:ResponseStatus.OK;
+						return CurrentRequestStage<2*frequencies.Count?ResponseStatus.NEXTSTAGE:ResponseStatus.OK;
 					}
 				}
 			}
@@ -861,11 +861,11 @@ namespace ConfRadio
 					// radio, 2*Count otherwise.
 					if(radioType==TxRxType.Rx)
 					{						
-						return CurrentRequestStage<frequencies.Count?ResponseStatus.OK_NEXTSTAGE:ResponseStatus.OK;
+						return CurrentRequestStage<frequencies.Count?ResponseStatus.NEXTSTAGE:ResponseStatus.OK;
 					}
 					else
 					{						
-						return CurrentRequestStage<2*frequencies.Count?ResponseStatus.OK_NEXTSTAGE:ResponseStatus.OK;
+						return CurrentRequestStage<2*frequencies.Count?ResponseStatus.NEXTSTAGE:ResponseStatus.OK;
 					}
 				}
 			}

@@ -335,7 +335,7 @@ namespace ConfRadio
 
                     case "ForwardErrorCorrection":
                         rpd = new RadioPropertyDecriptor(pd);
-                        NorriZo task = new ADL();
+                        PacificCrest task = new ADL();
                         // FEC is locked whenever the current modulation and protocol cannot use
                         // it, which matches the rule applied in UpdateFEC.
                         rpd.IsUserReadOnly = (task.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off);
@@ -451,7 +451,7 @@ namespace ConfRadio
         /// </summary>
         public override void UpdateFEC()
         {
-            NorriZo task = new ADL();
+            PacificCrest task = new ADL();
 
             // FEC is only ever switched off here, never on. Where it is allowed, the user's choice
             // is kept.

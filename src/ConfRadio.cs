@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using ConfRadio.ToolBox;
 using StepWizard;
 
 namespace ConfRadio

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
-using ConfRadio.ToolBox;
 using StepWizard;
 
 namespace ConfRadio

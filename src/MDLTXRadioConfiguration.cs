@@ -1,5 +1,4 @@
 using System;
-using ConfRadio.ChannelTableFormCreator;
 
 namespace ConfRadio
 {
@@ -117,7 +116,7 @@ namespace ConfRadio
             AddProgrammingStep(ProgrammingStepEnum.RadioGetDateOfLastConfig, ResponseStatus.DETECTOK);
             // Frequency and bandwidth are written only for Expert users. The channel table and TX
             // power are written for every level except EndUser.
-            if (User.CurrentUser.Level == UserLevelEnum.Expert)
+            if (User.CurrentUser.Level == UserLevelEnum.Manufacturer)
                 AddProgrammingStep(ProgrammingStepEnum.RadioSetFrequencyBW);
             if (User.CurrentUser.Level != UserLevelEnum.EndUser)
                 AddProgrammingStep(ProgrammingStepEnum.RadioSetChannelTable);

@@ -219,7 +219,7 @@ namespace ConfRadio
                 if (!string.IsNullOrEmpty(SerialRequestEOL)) { SerialPort.NewLine = SerialRequestEOL; }
                 // No GNSS unit together with a PacCrest object selects no handshake; every other
                 // case uses RTS plus XOn/XOff, overriding the designer's XOnXOff.
-                if ((SelectedRadioConfiguration.GNSSUnit.Type == UserGNSSUnitEnum.None) && (SelectedRadioConfiguration.PacCrest != null))
+                if ((SelectedRadioConfiguration.GNSSUnit.Type == GNSSUnitType.None) && (SelectedRadioConfiguration.PacCrest != null))
                 {
                     // True only for Spread Spectrum modem
                     SerialPort.Handshake = Handshake.None;

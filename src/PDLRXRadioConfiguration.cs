@@ -425,9 +425,9 @@ namespace ConfRadio
 					// An Rx-only configuration stops after the RX half. Only Tx-capable types walk
 					// both tables, which takes twice the channel count in stages.
 					if (radioType == TxRxType.Rx)
-						return CurrentRequestStage < frequencies.Count ? ResponseStatus.NEXTREQUEST : ResponseStatus.OK;
+						return CurrentRequestStage < frequencies.Count ? ResponseStatus.NEXTSTAGE : ResponseStatus.OK;
 					else
-						return CurrentRequestStage < frequencies.Count * 2 ? ResponseStatus.NEXTREQUEST : ResponseStatus.OK;
+						return CurrentRequestStage < frequencies.Count * 2 ? ResponseStatus.NEXTSTAGE : ResponseStatus.OK;
 				}
 			}
 			catch (Exception)
@@ -506,9 +506,9 @@ namespace ConfRadio
 						}
 					}
 					if (radioType == TxRxType.Rx)
-						return CurrentRequestStage < frequencies.Count ? ResponseStatus.NEXTREQUEST : ResponseStatus.OK;
+						return CurrentRequestStage < frequencies.Count ? ResponseStatus.NEXTSTAGE : ResponseStatus.OK;
 					else
-						return CurrentRequestStage < frequencies.Count * 2 ? ResponseStatus.NEXTREQUEST : ResponseStatus.OK;
+						return CurrentRequestStage < frequencies.Count * 2 ? ResponseStatus.NEXTSTAGE : ResponseStatus.OK;
 				}
 			}
 			catch (Exception)

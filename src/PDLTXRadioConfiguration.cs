@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using ConfRadio.Resources;
 
-using SatelRadio;
 
 using StepWizard;
 
@@ -245,19 +244,19 @@ namespace ConfRadio
             {
                 string fmt = "{0,-30} : {1}";
                 summary.Add("");
-                summary.Add(String.Format(fmt, Summary.FirmwareRevision, Parameters.FirmwareRevision));
-                summary.Add(String.Format(fmt, Summary.Owner, Parameters.Owner));
-                summary.Add(String.Format(fmt, Summary.ChannelSpacing, ChannelSpacingEnumConverter.EnumValues[Parameters.ChannelSpacing]));
-                summary.Add(String.Format(fmt, Summary.AirlinkSpeed, AirlinkSpeedEnumConverter.EnumValues[Parameters.AirlinkSpeed]));
-                summary.Add(String.Format(fmt, Summary.AirlinkModulation, AirlinkModulationEnumConverter.EnumValues[Parameters.AirlinkModulation]));
-                summary.Add(String.Format(fmt, Summary.Protocol, ProtocolEnumConverter.EnumValues[Parameters.Protocol]));
-                summary.Add(String.Format(fmt, Summary.Scrambling, Parameters.Scrambling));
-                summary.Add(String.Format(fmt, Summary.FEC, Parameters.ForwardErrorCorrection));
-                summary.Add(String.Format(fmt, Summary.Digisquelch, Parameters.Digisquelch));
-                summary.Add(String.Format(fmt, Summary.CSMA, Parameters.CSMA));
-                summary.Add(String.Format(fmt, Summary.CallSign, Parameters.CallSign));
-                summary.Add(String.Format(fmt, Summary.BaudRate, RadioParameters.BaudRateLevelConverter.EnumValues[Parameters.BaudRate]));
-                summary.Add(String.Format(fmt, Summary.Channel, Parameters.ChannelNumber));
+                summary.Add(String.Format(fmt, Resources.Summary.FirmwareRevision, Parameters.FirmwareRevision));
+                summary.Add(String.Format(fmt, Resources.Summary.Owner, Parameters.Owner));
+                summary.Add(String.Format(fmt, Resources.Summary.ChannelSpacing, ChannelSpacingEnumConverter.EnumValues[Parameters.ChannelSpacing]));
+                summary.Add(String.Format(fmt, Resources.Summary.AirlinkSpeed, AirlinkSpeedEnumConverter.EnumValues[Parameters.AirlinkSpeed]));
+                summary.Add(String.Format(fmt, Resources.Summary.AirlinkModulation, AirlinkModulationEnumConverter.EnumValues[Parameters.AirlinkModulation]));
+                summary.Add(String.Format(fmt, Resources.Summary.Protocol, ProtocolEnumConverter.EnumValues[Parameters.Protocol]));
+                summary.Add(String.Format(fmt, Resources.Summary.Scrambling, Parameters.Scrambling));
+                summary.Add(String.Format(fmt, Resources.Summary.FEC, Parameters.ForwardErrorCorrection));
+                summary.Add(String.Format(fmt, Resources.Summary.Digisquelch, Parameters.Digisquelch));
+                summary.Add(String.Format(fmt, Resources.Summary.CSMA, Parameters.CSMA));
+                summary.Add(String.Format(fmt, Resources.Summary.CallSign, Parameters.CallSign));
+                summary.Add(String.Format(fmt, Resources.Summary.BaudRate, RadioParameters.BaudRateLevelConverter.EnumValues[Parameters.BaudRate]));
+                summary.Add(String.Format(fmt, Resources.Summary.Channel, Parameters.ChannelNumber));
                 summary.Add("");
                 AddFrequencySummary();
             }

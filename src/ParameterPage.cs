@@ -366,7 +366,7 @@ namespace ConfRadio
 			// Checks only if the panel type supports the country code parameter
 			if (ConfigurationSheet.SelectedRadioConfiguration.Parameters.CountryCodeSupported() &&
 				(User.CurrentUser.Level != UserLevelEnum.EndUser) &&
-				(ConfigurationSheet.SelectedRadioConfiguration.Parameters.CountryCode == CountryCode.Other))
+				(ConfigurationSheet.SelectedRadioConfiguration.Parameters.CountryCode == CountryCodeEnum.CC_RestOfTheWorld))
 			{
 				MessageBox.Show(ErrorMsg.InvalidCountryCode, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return false;
@@ -505,7 +505,7 @@ namespace ConfRadio
 					// users see a locked TX cell greyed out whether it is valid or not.
 					bool isTX = ((txColumnId != -1) && (e.ColumnIndex == txColumnId));
 
-					if (ConfigurationSheet.SelectedRadioConfiguration.CheckFrequency((double)e.Value) == RadioConfiguration.CheckFrequencyState.Valid)
+					if (ConfigurationSheet.SelectedRadioConfiguration.CheckFrequency((double)e.Value) == RadioConfiguration.CheckFrequencyState.OK)
 					{
 						if (User.CurrentUser.Level == UserLevelEnum.EndUser)
 						{

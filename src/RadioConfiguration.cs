@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Xml.Serialization;
-using Fentera.Realworks;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using ConfRadio.Resources;
