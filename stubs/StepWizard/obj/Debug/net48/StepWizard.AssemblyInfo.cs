@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("StepWizard")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+3e567cb8481316a5cf4fe4acabdb9ea09d1af96c")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+58b75f67fd988eca23bb3bbbaece8554d4dc47fd")]
 [assembly: System.Reflection.AssemblyProductAttribute("StepWizard")]
 [assembly: System.Reflection.AssemblyTitleAttribute("StepWizard")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
