@@ -48,7 +48,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to #.
+        ///   Looks up a localized string similar to #{0}.
         /// </summary>
         internal static string ChannelNumber {
             get {
@@ -57,7 +57,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Frequenc.
+        ///   Looks up a localized string similar to Frequencies.
         /// </summary>
         internal static string Frequencies {
             get {
@@ -66,7 +66,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Fréquence band.
+        ///   Looks up a localized string similar to Fréquence band {0} - {1} MHz.
         /// </summary>
         internal static string FrequencyBand {
             get {
@@ -84,7 +84,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MHz.
+        ///   Looks up a localized string similar to {0} MHz.
         /// </summary>
         internal static string FrequencyMHz {
             get {
@@ -102,7 +102,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to  .
+        ///   Looks up a localized string similar to Frequency {0}/{1}: {2} MHz on channel {3}.
         /// </summary>
         internal static string LoopFrequencyChannel {
             get {

@@ -48,7 +48,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot get RX channel!.
+        ///   Looks up a localized string similar to Cannot get RX channel {0}!.
         /// </summary>
         internal static string CannotGetRxChannel {
             get {
@@ -57,7 +57,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot get TX channel!.
+        ///   Looks up a localized string similar to Cannot get TX channel {0}!.
         /// </summary>
         internal static string CannotGetTxChannel {
             get {
@@ -66,7 +66,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot set RX channel!.
+        ///   Looks up a localized string similar to Cannot set RX channel {0}!.
         /// </summary>
         internal static string CannotSetRxChannel {
             get {
@@ -75,7 +75,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cannot set TX channel!.
+        ///   Looks up a localized string similar to Cannot set TX channel {0}!.
         /// </summary>
         internal static string CannotSetTxChannel {
             get {

@@ -95,7 +95,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Get port settings to Radio....
+        ///   Looks up a localized string similar to Get port {0} settings to Radio....
         /// </summary>
         internal static string GetPortToRadio {
             get {
@@ -158,7 +158,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Reset port settings to Radio....
+        ///   Looks up a localized string similar to Reset port {0} settings to Radio....
         /// </summary>
         internal static string ResetPortToRadio {
             get {
@@ -185,7 +185,7 @@ namespace ConfRadio.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Set port settings to Radio....
+        ///   Looks up a localized string similar to Set port {0} settings to Radio....
         /// </summary>
         internal static string SetPortToRadio {
             get {
