@@ -62,6 +62,22 @@ namespace ConfRadio
             // Initialize the form
             InitializeComponent();
 
+            // Mono never raises DataReceived, so one background thread hands the bytes waiting on
+            // the open port to the same handler; being a single thread, it never re-enters it. A
+            // port closed between the check and the read throws, and the next turn looks again.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                new Thread(delegate ()
+                {
+                    while (true)
+                    {
+                        try { if (serialPort.IsOpen && serialPort.BytesToRead > 0) { serialPort_DataReceived(serialPort, null); } }
+                        catch { }
+                        Thread.Sleep(50);
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
             // Create the list of radio configurations
             if (File.Exists("PDLHPB.txt")) { radioConfigurationList.Add(new PDLTXRadioConfiguration()); }
             // The order of this list is the order offered, and the first entry becomes the default

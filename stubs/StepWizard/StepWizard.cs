@@ -108,6 +108,7 @@ namespace StepWizard
             finishButton = NewButton("&Finish", 2, (s, e) => Close());
             cancelButton = NewButton("Cancel", 1, (s, e) => Close());
             footerPanel.Controls.AddRange(new Control[] { m_gbAction, backButton, nextButton, finishButton, cancelButton });
+            footerPanel.Layout += delegate { PlaceButtons(); };
 
             pagePanel = new Panel { Dock = DockStyle.Fill };
             Controls.Add(pagePanel);
@@ -118,15 +119,20 @@ namespace StepWizard
             FormClosing += StepWizardForm_FormClosing;
         }
 
-        /// <summary>
-        /// Buttons are laid from the right edge; place 1 is the rightmost.
-        /// </summary>
         private Button NewButton(string text, int place, EventHandler click)
         {
-            Button button = new Button { Text = text, Size = new Size(75, 23), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
-            button.Location = new Point(footerPanel.Width - place * 81, 15);
+            Button button = new Button { Text = text, Size = new Size(75, 23), Tag = place };
             button.Click += click;
             return button;
+        }
+
+        /// <summary>
+        /// Buttons are laid from the right edge of the footer; place 1 is the rightmost.
+        /// </summary>
+        private void PlaceButtons()
+        {
+            foreach (Button button in new Button[] { backButton, nextButton, finishButton, cancelButton })
+                button.Location = new Point(footerPanel.ClientSize.Width - (int)button.Tag * 81, 15);
         }
 
         public int CurrentPageIndex
