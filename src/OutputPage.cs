@@ -27,14 +27,16 @@ namespace ConfRadio
 
         /// <summary>
         /// Appends the text at the end of the box in the colour of its type and keeps the end in
-        /// view.
+        /// view. The colour is set on the appended text itself, since a colour set on an empty
+        /// selection does not reach text added after it on every runtime.
         /// </summary>
         public void OutputText(string text, OutputType type)
         {
-            outputRichTextBox.SelectionStart = outputRichTextBox.TextLength;
-            outputRichTextBox.SelectionLength = 0;
+            int start = outputRichTextBox.TextLength;
+            outputRichTextBox.AppendText(text);
+            outputRichTextBox.Select(start, outputRichTextBox.TextLength - start);
             outputRichTextBox.SelectionColor = OutputColor(type);
-            outputRichTextBox.SelectedText = text;
+            outputRichTextBox.Select(outputRichTextBox.TextLength, 0);
             outputRichTextBox.ScrollToCaret();
         }
         #endregion
@@ -108,10 +110,8 @@ namespace ConfRadio
             // 
             // outputRichTextBox
             // 
-            this.outputRichTextBox.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-                        | System.Windows.Forms.AnchorStyles.Left)
-                        | System.Windows.Forms.AnchorStyles.Right)));
             this.outputRichTextBox.BackColor = System.Drawing.SystemColors.Window;
+            this.outputRichTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
             this.outputRichTextBox.Location = new System.Drawing.Point(3, 3);
             this.outputRichTextBox.Name = "outputRichTextBox";
             this.outputRichTextBox.ReadOnly = true;
@@ -125,6 +125,7 @@ namespace ConfRadio
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.outputRichTextBox);
             this.Name = "OutputPage";
+            this.Padding = new System.Windows.Forms.Padding(3, 3, 3, 22);
             this.Controls.SetChildIndex(this.outputRichTextBox, 0);
             this.Controls.SetChildIndex(this.footerLabel, 0);
             this.ResumeLayout(false);

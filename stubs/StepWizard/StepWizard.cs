@@ -105,7 +105,7 @@ namespace StepWizard
             m_gbAction = new GroupBox { Dock = DockStyle.Top, Height = 3 };
             backButton = NewButton("< &Back", 4, BackButton_Click);
             nextButton = NewButton("&Next >", 3, NextButton_Click);
-            finishButton = NewButton("&Finish", 2, (s, e) => Close());
+            finishButton = NewButton("&Finish", 2, FinishButton_Click);
             cancelButton = NewButton("Cancel", 1, (s, e) => Close());
             footerPanel.Controls.AddRange(new Control[] { m_gbAction, backButton, nextButton, finishButton, cancelButton });
             footerPanel.Layout += delegate { PlaceButtons(); };
@@ -212,6 +212,16 @@ namespace StepWizard
             if (page == null) return;
             int back = page.OnWizardBack();
             if (back >= 0 && ActivePage == page) SetActivePage(back);
+        }
+
+        /// <summary>
+        /// Finish leads to the last page, and closes the wizard there.
+        /// </summary>
+        private void FinishButton_Click(object sender, EventArgs e)
+        {
+            StepWizardPage page = ActivePage;
+            if (page == null || currentPageIndex == pages.Count - 1) Close();
+            else if (page.OnKillActive()) SetActivePage(pages.Count - 1);
         }
 
         private void StepWizardForm_FormClosing(object sender, FormClosingEventArgs e)
