@@ -240,11 +240,13 @@ namespace ConfRadio
                     ChannelSpacing = advanced.ChannelSpacing;
                     CountryCode = advanced.CountryCode;
                 }
-                Protocol = advanced.Protocol;
                 AirlinkSpeed = advanced.AirlinkSpeed;
+                Protocol = advanced.Protocol;
                 Digisquelch = advanced.Digisquelch;
                 Scrambling = advanced.Scrambling;
                 ChannelNumber = advanced.ChannelNumber;
+                CSMA = advanced.CSMA;
+                CallSign = advanced.CallSign;
                 // The field is set directly, and TxPowerLimit is not copied here.
                 txPower = advanced.TxPower;
                 BaudRate = advanced.BaudRate;
