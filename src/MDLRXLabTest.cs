@@ -156,10 +156,11 @@ namespace ConfRadio
 					break;
 
 				case LabTestStep.GetRSSILevel:
-					// Nothing is sent: RSSI lines are read as the radio outputs them while in data
-					// mode.
+					// The empty request writes nothing (the request EOL is empty) but waits for the
+					// RSSI lines that the radio outputs while in data mode.
 					SetEOL("", "\r\n", ReadStrategyType.ToEOL);
 					OutputText(CurrentRequestStage == 1 ? "Get RSSI level" : "");
+					SendRequest("");
 					break;
 
 				case LabTestStep.Wait:
@@ -167,6 +168,7 @@ namespace ConfRadio
 					if (mdlRxParameters.Wait > 0)
 					{
 						OutputText(CurrentRequestStage == 1 ? "Waiting" : "");
+						SendRequest("");
 					}
 					else
 					{

@@ -215,7 +215,7 @@ namespace ConfRadio
                     summary.Add(string.Format(formatting, Resources.Summary.CSMA, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetCSMA) ? Resources.Summary.Failed : Parameters.CSMA.ToString()));
                     summary.Add(string.Format(formatting, Resources.Summary.RSSIThreshold, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetRSSIThreshold) ? Resources.Summary.Failed : Parameters.RSSIThreshold.ToString()));
                     summary.Add(string.Format(formatting, Resources.Summary.CallSign, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetCallSign) ? Resources.Summary.Failed : Parameters.CallSign));
-                    summary.Add(string.Format(formatting, Resources.Summary.CallSignActivation, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetCallSignActivation) ? Resources.Summary.Failed : (Parameters.EnableCallSign ? YesNo.No : YesNo.Yes).ToString()));
+                    summary.Add(string.Format(formatting, Resources.Summary.CallSignActivation, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetCallSignActivation) ? Resources.Summary.Failed : (Parameters.EnableCallSign ? YesNo.Yes : YesNo.No).ToString()));
                 }
                 summary.Add(string.Format(formatting, Resources.Summary.RFOutputLevel, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetTxPower) ? Resources.Summary.Failed : RFOutputLevelTypeConverter.EnumValues[Parameters.RFOutputLevel]));
                 summary.Add(string.Format(formatting, Resources.Summary.AirlinkSpeed, ProgrammingStepFailed(ProgrammingStepEnum.RadioSetAirlinkSpeed) ? Resources.Summary.Failed : AirlinkSpeedEnumConverter.EnumValues[Parameters.AirlinkSpeed]));
@@ -433,11 +433,10 @@ namespace ConfRadio
                 int value;
                 if (MDL.ReadValue(AddressId, response, out value))
                 {
-                    // A zero at this address marks the radio as USA-only. Any other value marks it
-                    // as not USA-only, which makes the CSMA, RSSI threshold and call sign lines
-                    // appear in the summary and lets RadioSetCSMA and RadioSetRSSIThreshold send
-                    // their requests.
-                    Parameters.USAOnly = (value == 0) ? YesNo.Yes : YesNo.No;
+                    // The address holds CSMA as RadioSetCSMA writes it: a nonzero value turns
+                    // CSMA and the call sign on through USAOnly, and zero turns both off. The call
+                    // sign flag is then read on its own by RadioGetCallSignActivation.
+                    Parameters.USAOnly = (value != 0) ? YesNo.Yes : YesNo.No;
                     return ResponseStatus.OK;
                 }
                 return ResponseStatus.NOK;

@@ -193,7 +193,9 @@ namespace ConfRadio
                         SendRequest(100, PM500.CommandS(string.Format("DSY,{0},{1}", PM500.PortName, PortName)));
                     else
                     {
-                        SendRequest(100, "$PDAS,TDMODE,1");
+                        // The page holds one delayed request at a time, so the free mode sentence
+                        // goes out at once, with no reply awaited, and DSY,OFF follows it.
+                        SendRequest("$PDAS,TDMODE,1", 0);
                         SendRequest(100, PM500.CommandS("DSY,OFF"));
                     }
                     break;
