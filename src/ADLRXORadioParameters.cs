@@ -305,10 +305,10 @@ namespace ConfRadio
                     ChannelSpacing = advanced.ChannelSpacing;
                     CountryCode = advanced.CountryCode;
                 }
-                // Protocol must come before AirlinkSpeed. Each setter recomputes the modulation,
-                // and only the last one sees all inputs final.
-                Protocol = advanced.Protocol;
+                // AirlinkSpeed comes before Protocol: both recompute the modulation, but only the
+                // Protocol setter checks FEC, so it runs last, on the copied combination.
                 AirlinkSpeed = advanced.AirlinkSpeed;
+                Protocol = advanced.Protocol;
                 Digisquelch = advanced.Digisquelch;
                 Scrambling = advanced.Scrambling;
                 ChannelNumber = advanced.ChannelNumber;

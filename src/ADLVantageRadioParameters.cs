@@ -170,8 +170,8 @@ namespace ConfRadio
 					ChannelSpacing = Values.ChannelSpacing;
 					CountryCode = Values.CountryCode;
 				}
-				Protocol = Values.Protocol;
 				AirlinkSpeed = Values.AirlinkSpeed;				
+				Protocol = Values.Protocol;
 				Digisquelch = Values.Digisquelch;
 				Scrambling = Values.Scrambling;
 				ChannelNumber = Values.ChannelNumber;
@@ -362,8 +362,8 @@ namespace ConfRadio
 					CountryCode = Values.CountryCode;
 				}
 
-				Protocol = Values.Protocol;
 				AirlinkSpeed = Values.AirlinkSpeed;				
+				Protocol = Values.Protocol;
 				Digisquelch = Values.Digisquelch;
 				Scrambling = Values.Scrambling;
 				ChannelNumber = Values.ChannelNumber;

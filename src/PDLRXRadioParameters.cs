@@ -172,8 +172,8 @@ namespace ConfRadio {
                 // FEC is copied before Protocol, so the Protocol setter can still force it back to
                 // Off for the copied combination.
                 ForwardErrorCorrection = radio.ForwardErrorCorrection;
-                Protocol = radio.Protocol;
                 AirlinkSpeed = radio.AirlinkSpeed;
+                Protocol = radio.Protocol;
                 Digisquelch = radio.Digisquelch;
                 Scrambling = radio.Scrambling;
                 ChannelNumber = radio.ChannelNumber;

@@ -175,7 +175,7 @@ namespace ConfRadio
 			this.frequenciesDataGridView.Location = new System.Drawing.Point(19, 23);
 			this.frequenciesDataGridView.Name = "frequenciesDataGridView";
 			this.frequenciesDataGridView.RowHeadersVisible = false;
-			this.frequenciesDataGridView.RowTemplate.Height = 17;
+			this.frequenciesDataGridView.RowTemplate.Height = 18;
 			this.frequenciesDataGridView.Size = new System.Drawing.Size(242, 286);
 			this.frequenciesDataGridView.TabIndex = 0;
 			this.frequenciesDataGridView.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.frequenciesDataGridView_PreviewKeyDown);
@@ -448,7 +448,7 @@ namespace ConfRadio
 			switch (ConfigurationSheet.SelectedRadioConfiguration.RadioType)
 			{
 				case RadioConfiguration.TxRxType.Tx:
-					txId = 0;
+					txId = 1;
 					break;
 				case RadioConfiguration.TxRxType.TxRx:
 					txId = 1;
@@ -467,8 +467,13 @@ namespace ConfRadio
 		private void defaultValuesButton_Click(object sender, System.EventArgs e)
 		{
 			ConfigurationSheet.SelectedRadioConfiguration.Parameters.Clear();
-			// The grid is given the object again so it shows the cleared values.
-			radioParametersPropertyGrid.SelectedObject = ConfigurationSheet.SelectedRadioConfiguration.Parameters;
+			// Clear writes the fields, so the modulation and FEC that follow from them are updated
+			// here, as OnSetActive does.
+			ConfigurationSheet.SelectedRadioConfiguration.Parameters.UpdateModulation();
+			ConfigurationSheet.SelectedRadioConfiguration.Parameters.UpdateFEC();
+			// The grid reads the cleared values again (Mono ignores SelectedObject set to the
+			// object it already shows).
+			radioParametersPropertyGrid.Refresh();
 		}
 
 		private void resetFrequenciesButton_Click(object sender, System.EventArgs e)
@@ -668,6 +673,9 @@ namespace ConfRadio
 		{
 			// Refreshes the displayed frequency band
 			DisplayFrequencyBand();
+			// Reads the properties again, so a parameter that another one locks or unlocks (FEC)
+			// follows; Mono's grid ignores RefreshProperties.All.
+			radioParametersPropertyGrid.Refresh();
 		}
 
 		private void radioParametersPropertyGrid_SelectedGridItemChanged(object sender, SelectedGridItemChangedEventArgs e)
@@ -762,8 +770,8 @@ namespace ConfRadio
 				}
 				stream.Close();
 				
-				// Setting SelectedObject again makes the property grid read the loaded values.
-				radioParametersPropertyGrid.SelectedObject = ConfigurationSheet.SelectedRadioConfiguration.Parameters;
+				// Refreshing makes the property grid read the loaded values.
+				radioParametersPropertyGrid.Refresh();
 				frequenciesDataGridView.Invalidate();
 			}
 		}

@@ -27,7 +27,8 @@ namespace ConfRadio
             if (!base.OnSetActive())
                 return false;
             summaryTextBox.Lines = ConfigurationSheet.SelectedRadioConfiguration.Summary.ToArray();
-            Sheet.SetWizardState(WizardState.BackEnabled | WizardState.IsFinishPage);
+            // No Back: the Running page does not start a finished run again, so it would hang.
+            Sheet.SetWizardState(WizardState.IsFinishPage);
             return true;
         }
 

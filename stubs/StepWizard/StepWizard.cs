@@ -94,6 +94,9 @@ namespace StepWizard
 
         public StepWizardForm()
         {
+            // As a designer-made form: pages and form scale alike to the font (MainSheet sets only
+            // AutoScaleDimensions), so under another font the pages still fit the window.
+            AutoScaleMode = AutoScaleMode.Font;
             headerPanel = new Panel { Dock = DockStyle.Top, Height = 57, BackColor = SystemColors.Window };
             titleLabel = new Label { Location = new Point(12, 8), AutoSize = true, Font = new Font(Font, FontStyle.Bold) };
             subTitleLabel = new Label { Location = new Point(24, 30), AutoSize = true };
@@ -132,7 +135,7 @@ namespace StepWizard
         private void PlaceButtons()
         {
             foreach (Button button in new Button[] { backButton, nextButton, finishButton, cancelButton })
-                button.Location = new Point(footerPanel.ClientSize.Width - (int)button.Tag * 81, 15);
+                button.Location = new Point(footerPanel.ClientSize.Width - (int)button.Tag * (button.Width + 6), 15);
         }
 
         public int CurrentPageIndex
