@@ -52,7 +52,7 @@ namespace ConfRadio
 
         public override byte CtrlByte(OnOff fec, AirlinkModulationEnum modulation, ProtocolEnum protocol)
         {
-            if (fec == OnOff.Off || ComputeFEC(modulation, protocol) != OnOff.Off)
+            if (fec == OnOff.Off || ComputeFEC(modulation, protocol) == OnOff.Off)
                 return 0;
 
             return 1;

@@ -43,9 +43,9 @@ namespace ConfRadio
         /// <returns>Format control byte.</returns>
         public override byte CtrlByte(OnOff fec, AirlinkModulationEnum modulation, ProtocolEnum protocol)
         {
-            // The result is 1 only when FEC is requested and ComputeFEC returns Off; every other
+            // The result is 1 only when FEC is requested and ComputeFEC allows it; every other
             // case gives 0.
-            return (byte)((fec == OnOff.Off || ComputeFEC(modulation, protocol) != OnOff.Off) ? 0x00 : 0x01);
+            return (byte)((fec == OnOff.Off || ComputeFEC(modulation, protocol) == OnOff.Off) ? 0x00 : 0x01);
         }
 
         /// <summary>

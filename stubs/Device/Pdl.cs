@@ -39,7 +39,7 @@ namespace Device
 			{
 				{ 0x01, new byte[] { 5 } }, { 0x04, new byte[] { pdl ? (byte)0 : (byte)1 } }, { 0x06, new byte[] { 3 } },
 				{ 0x08, new byte[] { 0 } }, { 0x0A, new byte[] { 0 } }, { 0x0C, new byte[] { 0 } }, { 0x2A, new byte[] { 2 } },
-				{ 0x2C, new byte[] { 0 } }, { 0x33, version }, { 0x35, new byte[] { pdl ? (byte)3 : (byte)1 } },
+				{ 0x2C, new byte[] { 1 } }, { 0x33, version }, { 0x35, new byte[] { pdl ? (byte)3 : (byte)1 } },
 				{ 0x36, new byte[] { 0 } }, { 0x3F, new byte[10] }, { 0x41, Enumerable.Repeat((byte)' ', 15).ToArray() },
 				{ 0x44, new byte[] { 0 } }, { 0x55, new byte[] { 1 } }, { 0x72, new byte[] { 2 } }, { 0x7003, new byte[] { 3 } },
 				{ 0x700E, new byte[] { 4, 5, 6, 7, 1 } }, { 0x7022, new byte[] { 1 } }

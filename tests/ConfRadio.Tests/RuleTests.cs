@@ -320,8 +320,8 @@ namespace ConfRadio.Tests
             // FEC: the radio's byte and whether the pair modulation/protocol forces it.
             Assert.Equal(OnOff.On, pdl.ComputeFEC(AirlinkModulationEnum.GMSK, ProtocolEnum.DSNP));
             Assert.Equal(OnOff.Off, pdl.ComputeFEC(AirlinkModulationEnum.INVALID, ProtocolEnum.DSNP));
-            Assert.Equal(1, pdl.CtrlByte(OnOff.On, AirlinkModulationEnum.GMSK, ProtocolEnum.Transparent));
-            Assert.Equal(0, pdl.CtrlByte(OnOff.On, AirlinkModulationEnum.GMSK, ProtocolEnum.DSNP));
+            Assert.Equal(0, pdl.CtrlByte(OnOff.On, AirlinkModulationEnum.GMSK, ProtocolEnum.Transparent));
+            Assert.Equal(1, pdl.CtrlByte(OnOff.On, AirlinkModulationEnum.GMSK, ProtocolEnum.DSNP));
             Assert.Equal(0, pdl.CtrlByte(OnOff.Off, AirlinkModulationEnum.GMSK, ProtocolEnum.Transparent));
             Assert.Equal(OnOff.On, adl.ComputeFEC(AirlinkModulationEnum.FOUR_FSK, ProtocolEnum.Transparent_FST));
             Assert.Equal(OnOff.Off, adl.ComputeFEC(AirlinkModulationEnum.GMSK, ProtocolEnum.Transparent_FST));
