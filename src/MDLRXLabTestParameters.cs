@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms.Design;
 using System.ComponentModel;
-using System.IO;
 using System.Xml.Serialization;
 
 namespace ConfRadio
@@ -70,8 +69,12 @@ namespace ConfRadio
         }
         #endregion
 
-        #region InputFileName
-        protected string inputFileName = "";
+        #region Input and output files
+        /// <summary>
+        /// The input file, its frequencies, the output file and the wait are those of the ADL
+        /// lab test, whose file handling serves here too.
+        /// </summary>
+        private readonly ADLRXOLabTestParameters files = new ADLRXOLabTestParameters();
 
         [DefaultValue("")]
         [DisplayName("Input file")]
@@ -79,46 +82,40 @@ namespace ConfRadio
         [Editor(typeof(FileNameEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string InputFileName
         {
-            get { return inputFileName; }
-            set
-            {
-                inputFileName = value;
-                // Every assignment reloads the frequency list; a missing or bad file leaves it
-                // empty.
-                LoadInputFile();
-            }
+            get { return files.InputFileName; }
+            set { files.InputFileName = value; }
         }
-        #endregion
 
-        #region Frequencies
         [Browsable(false)]
         [XmlIgnore]
         public List<double> Frequencies
         {
-            get { return frequencies; }
-            set { frequencies = value; }
+            get { return files.Frequencies; }
+            set { files.Frequencies = value; }
         }
-        protected List<double> frequencies = new List<double>();
-        #endregion
 
-        #region OutputFileName
         [DisplayName("Output file")]
         [XmlIgnore]
         public string OutputFileName
         {
-            get
-            {
-                try
-                {
-                    // "C:\lab\freqs.txt" gives "C:\lab\freqs_output.txt"; an empty or invalid
-                    // input name gives "".
-                    return Path.Combine(Path.GetDirectoryName(inputFileName), Path.GetFileNameWithoutExtension(inputFileName)) + "_output" + Path.GetExtension(inputFileName);
-                }
-                catch
-                {
-                    return "";
-                }
-            }
+            get { return files.OutputFileName; }
+        }
+
+        [DisplayName("Wait seconds")]
+        [DefaultValue(0)]
+        public int Wait
+        {
+            get { return files.Wait; }
+            set { files.Wait = value; }
+        }
+
+        /// <summary>
+        /// Writes one "frequency;rssi" line, with the culture's list separator; append is false
+        /// for the first frequency so each run starts a new file.
+        /// </summary>
+        public bool WriteOutputFile(double frequency, int rssi, bool append)
+        {
+            return files.WriteOutputFile(frequency, rssi, append);
         }
         #endregion
 
@@ -134,70 +131,6 @@ namespace ConfRadio
         {
             get { return average; }
             set { average = value; }
-        }
-        #endregion
-
-        #region Wait
-        protected int wait = 0;
-
-        [DisplayName("Wait seconds")]
-        [DefaultValue(0)]
-        public int Wait
-        {
-            get { return wait; }
-            set
-            {
-                // Negative values are ignored and the previous wait is kept.
-                if (value >= 0)
-                    wait = value;
-            }
-        }
-        #endregion
-
-        #region Methods
-        public bool LoadInputFile()
-        {
-            // One frequency per line; blank lines are dropped and any other line that is not a
-            // number aborts the load.
-            frequencies.Clear();
-            try
-            {
-                TextReader tr = new StreamReader(inputFileName);
-                string text = tr.ReadToEnd();
-                string[] parts = text.Split(new string[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string part in parts)
-                {
-                    frequencies.Add(Double.Parse(part));
-                }
-                tr.Close();
-
-                return (frequencies.Count > 0);
-            }
-            catch
-            {
-                return false; // Error: impossible to load the file
-            }
-        }
-
-        /// <summary>
-        /// Writes one "frequency;rssi" line, with the culture's list separator; append is false
-        /// for the first frequency so each run starts a new file.
-        /// </summary>
-        public bool WriteOutputFile(double frequency, int rssi, bool append)
-        {
-            try
-            {
-                StreamWriter sw = new StreamWriter(OutputFileName, append);
-                sw.Write(frequency);
-                sw.Write(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator);
-                sw.WriteLine(rssi);
-                sw.Close();
-                return true;
-            }
-            catch
-            {
-                return false; // Error: impossible to write the file
-            }
         }
         #endregion
     }
