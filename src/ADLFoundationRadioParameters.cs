@@ -217,12 +217,12 @@ namespace ConfRadio
             owner = "";
             scrambling = OnOff.Off;
             airlinkSpeed = AirlinkSpeedEnum.RF4800;
-            // The channel number is deliberately left unchanged.
-            channelNumber = ChannelNumber;
+            channelNumber = 0;
             scrambling = OnOff.Off;
             forwardErrorCorrection = OnOff.Off;
             digisquelch = RadioParameters.DigisquelchLevel.Low;
             baudRate = BaudRateLevel.Rate38400;
+            UpdateModulation();
         }
         #endregion
 
@@ -234,13 +234,13 @@ namespace ConfRadio
                 ADLFoundationRadioParameters advanced = values as ADLFoundationRadioParameters;
                 // Workaround for keep the values
                 Owner = advanced.Owner;
-                ForwardErrorCorrection = advanced.ForwardErrorCorrection;
                 if (User.CurrentUser.Level != UserLevelEnum.EndUser)
                 {
                     ChannelSpacing = advanced.ChannelSpacing;
                     CountryCode = advanced.CountryCode;
                 }
                 AirlinkSpeed = advanced.AirlinkSpeed;
+                ForwardErrorCorrection = advanced.ForwardErrorCorrection;
                 Protocol = advanced.Protocol;
                 Digisquelch = advanced.Digisquelch;
                 Scrambling = advanced.Scrambling;

@@ -185,6 +185,7 @@ namespace ConfRadio
             {
                 TextReader tr = new StreamReader(inputFileName);
                 string text = tr.ReadToEnd();
+                tr.Close();
                 // Blank lines are dropped, so trailing newlines are fine. Any other line that is
                 // not a number aborts the whole load.
                 string[] parts = text.Split(new string[] { "\r\n", "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
@@ -194,7 +195,6 @@ namespace ConfRadio
                     // must match the machine's settings.
                     frequencies.Add(Double.Parse(part));
                 }
-                tr.Close();
                 
                 // A readable file with no numbers counts as a failure.
                 return (frequencies.Count > 0);

@@ -69,8 +69,9 @@ namespace ConfRadio
             { 
                 channelSpacing = value;
                 // Spacing is one input to the modulation, so it is recomputed whenever spacing
-                // changes.
+                // changes, and FEC is checked against the new modulation.
                 UpdateModulation();
+                UpdateFEC();
             }
         }
         #endregion
@@ -125,6 +126,7 @@ namespace ConfRadio
             { 
                 airlinkSpeed = value;
                 UpdateModulation();
+                UpdateFEC();
             }
         }
         #endregion
@@ -237,9 +239,8 @@ namespace ConfRadio
                 if (!match.Success)
                     return false;
 
-                // TryParse follows the current culture, so a machine whose decimal separator is a
-                // comma may fail to parse the version and report unsupported.
-                if (!double.TryParse(match.Groups[1].ToString(), out firmwareRevisionValue))
+                // The version is read with a dot, whatever the machine's decimal separator.
+                if (!double.TryParse(match.Groups[1].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out firmwareRevisionValue))
                     return false;
 
                 return (firmwareRevisionValue >= 3.06);
@@ -263,7 +264,7 @@ namespace ConfRadio
                 if (!match.Success)
                     return false;
 
-                return double.TryParse(match.Groups[1].ToString(), out firmwareRevisionValue);
+                return double.TryParse(match.Groups[1].ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out firmwareRevisionValue);
             }
             catch (Exception)
             {
@@ -278,12 +279,12 @@ namespace ConfRadio
             owner = "";
             scrambling = OnOff.Off;
             airlinkSpeed = AirlinkSpeedEnum.RF4800;
-            // Reassigning channelNumber from its own getter leaves the channel unchanged on Clear.
-            channelNumber = ChannelNumber;
+            channelNumber = 0;
             scrambling = OnOff.Off;
             forwardErrorCorrection = OnOff.Off;
             digisquelch = DigisquelchLevel.Low;
             baudRate = BaudRateLevel.Rate38400;
+            UpdateModulation();
         }
         #endregion
 
@@ -295,9 +296,6 @@ namespace ConfRadio
                 ADLRXORadioParameters advanced = values as ADLRXORadioParameters;
                 // Workaround for keep the values
                 Owner = advanced.Owner;
-                // FEC is copied first, but the Protocol setter below re-runs UpdateFEC and may
-                // force it back off.
-                ForwardErrorCorrection = advanced.ForwardErrorCorrection;
                 // End users cannot change spacing or country code, so their current values are
                 // kept.
                 if (User.CurrentUser.Level != UserLevelEnum.EndUser)
@@ -305,9 +303,10 @@ namespace ConfRadio
                     ChannelSpacing = advanced.ChannelSpacing;
                     CountryCode = advanced.CountryCode;
                 }
-                // AirlinkSpeed comes before Protocol: both recompute the modulation, but only the
-                // Protocol setter checks FEC, so it runs last, on the copied combination.
+                // AirlinkSpeed comes before Protocol, and FEC between them: the Protocol setter
+                // checks FEC last, on the copied combination, and may force it back off.
                 AirlinkSpeed = advanced.AirlinkSpeed;
+                ForwardErrorCorrection = advanced.ForwardErrorCorrection;
                 Protocol = advanced.Protocol;
                 Digisquelch = advanced.Digisquelch;
                 Scrambling = advanced.Scrambling;

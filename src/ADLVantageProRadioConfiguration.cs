@@ -77,8 +77,8 @@ namespace ConfRadio
             // Five bytes: levels 2 to 5 followed by the index of the current level.
             byte[] value = new byte[5];
 
-            // When the reply cannot be parsed, the step still returns OK and the parameters keep
-            // their old values.
+            // A reply that cannot be parsed fails the step, and the parameters keep their old
+            // values.
             if (PacCrest.ReadAdvancedPowerLevels(status.Response, ref value))
             {
                 // Every byte must be a defined enum value before any parameter is set, so a bad
@@ -99,6 +99,8 @@ namespace ConfRadio
                 Parameters.AdvancedTxPowerLevel5 = (AdvancedPowerEnum)value[3];
                 Parameters.AdvancedTxCurrentPowerLevel = (AdvancedCurrentPowerEnum)value[4];
             }
+            else
+                return ResponseStatus.NOK;
 
             return ResponseStatus.OK;
         }

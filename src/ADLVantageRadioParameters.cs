@@ -139,19 +139,21 @@ namespace ConfRadio
 		#endregion
 
 		/// <summary>
-		/// This resets only part of the fields. The channel number keeps its current value, and
-		/// protocol, spacing, power, CSMA and call sign are left unchanged.
+		/// This resets only part of the fields. The channel number goes back to 0, the modulation
+		/// follows the reset speed, and protocol, spacing, power, CSMA and call sign are left
+		/// unchanged.
 		/// </summary>
 		public override void Clear()
 		{
 			owner = "";
 			scrambling = OnOff.Off;
 			airlinkSpeed = AirlinkSpeedEnum.RF4800;	
-			channelNumber = ChannelNumber;
+			channelNumber = 0;
 			scrambling = OnOff.Off;
 			forwardErrorCorrection = OnOff.Off;
 			digisquelch = RadioParameters.DigisquelchLevel.Low;
 			baudRate = RadioParameters.BaudRateLevel.Rate38400;
+			UpdateModulation();
 		}
 
 		public override void Set(RadioParameters values)
@@ -162,7 +164,6 @@ namespace ConfRadio
 			{
 				ADLVantageRadioParameters Values = values as ADLVantageRadioParameters;
 				Owner = Values.Owner;
-				ForwardErrorCorrection = Values.ForwardErrorCorrection;
 				// End users cannot copy channel spacing, country code or the Tx power limit, so
 				// the radio keeps its own values for these.
 				if(ConfRadio.User.CurrentUser.Level != UserLevelEnum.EndUser)
@@ -171,6 +172,7 @@ namespace ConfRadio
 					CountryCode = Values.CountryCode;
 				}
 				AirlinkSpeed = Values.AirlinkSpeed;				
+				ForwardErrorCorrection = Values.ForwardErrorCorrection;
 				Protocol = Values.Protocol;
 				Digisquelch = Values.Digisquelch;
 				Scrambling = Values.Scrambling;
@@ -338,11 +340,12 @@ namespace ConfRadio
 			owner = "";
 			scrambling = OnOff.Off;
 			airlinkSpeed = AirlinkSpeedEnum.RF4800;	
-			channelNumber = ChannelNumber;
+			channelNumber = 0;
 			scrambling = OnOff.Off;
 			forwardErrorCorrection = OnOff.Off;
 			digisquelch = RadioParameters.DigisquelchLevel.Low;
 			baudRate = RadioParameters.BaudRateLevel.Rate38400;
+			UpdateModulation();
 		}
 
 		/// <summary>
@@ -355,7 +358,6 @@ namespace ConfRadio
 			{
 				ADLVantageRadioParameters Values = values as ADLVantageRadioParameters;
 				Owner = Values.Owner;
-				ForwardErrorCorrection = Values.ForwardErrorCorrection;
 				if(ConfRadio.User.CurrentUser.Level != UserLevelEnum.EndUser)
 				{
 					ChannelSpacing = Values.ChannelSpacing;
@@ -363,6 +365,7 @@ namespace ConfRadio
 				}
 
 				AirlinkSpeed = Values.AirlinkSpeed;				
+				ForwardErrorCorrection = Values.ForwardErrorCorrection;
 				Protocol = Values.Protocol;
 				Digisquelch = Values.Digisquelch;
 				Scrambling = Values.Scrambling;

@@ -160,7 +160,8 @@ namespace ConfRadio
 
                 try
                 {
-                    e.Graphics.DrawString(itemText, e.Font, new SolidBrush(e.ForeColor), e.Bounds);
+                    using (SolidBrush brush = new SolidBrush(e.ForeColor))
+                        e.Graphics.DrawString(itemText, e.Font, brush, e.Bounds);
                 }
                 catch
                 {
@@ -193,7 +194,8 @@ namespace ConfRadio
             // The port is closed before the settings dialog so that the new settings, including a
             // new port name, can be applied to it.
             ConfigurationSheet.SerialPort.Close();
-            ConfigurationSheet.SerialPort.PortName = (string) comPortComboBox.SelectedItem;
+            // With no port selected, the saved port name is kept.
+            ConfigurationSheet.SerialPort.PortName = (string) comPortComboBox.SelectedItem ?? ConfigurationSheet.SerialPort.PortName;
             ComPortSettingsForm form = new ComPortSettingsForm(ConfigurationSheet.SerialPort);
 
             if (form.ShowDialog() == DialogResult.OK)

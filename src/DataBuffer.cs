@@ -45,9 +45,9 @@ namespace ConfRadio {
 
         /// <summary>
         /// A reply that was partially matched earlier is retried first, and while it is Running or
-        /// Wait it stays the only candidate. Otherwise the list is scanned in order, and a partial
-        /// match remembers its index. The scan stops at that remembered index, so entries after it
-        /// are not tried. Found leaves indexExpected unchanged.
+        /// Wait it stays the only candidate. Otherwise the list is scanned in order, skipping the
+        /// remembered index, and a partial match remembers its index. Found leaves indexExpected
+        /// unchanged.
         /// </summary>
         public DataStatusEnum Search() {
             foundedData = String.Empty;
@@ -65,7 +65,7 @@ namespace ConfRadio {
             }
             for ( int i = 0; i < ExpectedData.Count; i++ ) {
                 if ( i == indexExpected ) {
-                    break;
+                    continue;
                 }
                 ret = Search( ExpectedData[i] );
                 switch ( ret ) {

@@ -24,13 +24,12 @@ namespace ConfRadio
         }
         public static string CommandSet(int register, double value)
         {
-            // Fixed decimals, so 444.0 becomes "ATSn=444.0000". The current culture picks the
-            // decimal separator.
+            // Fixed decimals, so 444.0 becomes "ATSn=444.0000", with a dot whatever the culture.
             return CommandSet(register, value, "000.0000");
         }
         public static string CommandSet(int register, double value, string format)
         {
-            return CommandSet(register, value.ToString(format));
+            return CommandSet(register, value.ToString(format, System.Globalization.CultureInfo.InvariantCulture));
         }
         public static string CommandSet(int register, DateTime value)
         {
@@ -66,7 +65,7 @@ namespace ConfRadio
         }
         public static string Value(double value, string format)
         {
-            return value.ToString(format);
+            return value.ToString(format, System.Globalization.CultureInfo.InvariantCulture);
         }
         /// <summary>
         /// Returns the text after "S&lt;register&gt;=", or null when the reply is empty or belongs
@@ -111,7 +110,7 @@ namespace ConfRadio
             if (resp == null) return false;
             try
             {
-                value = double.Parse(resp);
+                value = double.Parse(resp, System.Globalization.CultureInfo.InvariantCulture);
                 return true;
             }
             catch { return false; }
@@ -167,7 +166,7 @@ namespace ConfRadio
             {
                 for (int i = 0; (i < values.Length) && (i < frequencies.Count); i++)
                 { 
-                    double frequency = double.Parse(values[i]);
+                    double frequency = double.Parse(values[i], System.Globalization.CultureInfo.InvariantCulture);
                     // Entries parsed before a failure stay replaced, and later entries are not
                     // restored.
                     frequencies[i] = new RadioFrequencyChannel(i, frequency);
@@ -192,7 +191,7 @@ namespace ConfRadio
             number = 0;
             if (version.Length < 6) return false;
             // Skips the first character and parses the next five, so "V01.07x" gives 1.07.
-            return float.TryParse(version.Substring(1, 5), out number);
+            return float.TryParse(version.Substring(1, 5), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number);
         }
         public static bool ReadRSSILevel(int register, string source, out int level)
         {

@@ -172,9 +172,9 @@ namespace ConfRadio
                 if (IsRadioSetCommandMode) RadioSetNormalMode(status);
                 if (IsUnitEnableChainToRadio) UnitDisableChainToRadio(status);
                 if (IsUnitSetPortToRadio) UnitResetPortToRadio(status);
-                // The unit is restarted unless it is a PFLite, which IsSupportingUnit rejects for
-                // this radio anyway.
-                if (GNSSUnit != GNSSUnit.PFLite) UnitRestart(status);
+                // The unit is restarted unless there is none or it is a PFLite, which
+                // IsSupportingUnit rejects for this radio anyway.
+                if (GNSSUnit != GNSSUnit.PFLite && GNSSUnit != GNSSUnit.DirectToRadio) UnitRestart(status);
             }
             return State.Cancelled;
         }

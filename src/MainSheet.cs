@@ -121,9 +121,9 @@ namespace ConfRadio
                 RegistryKey Key = Registry.CurrentUser.OpenSubKey(RegPath);
                 if (Key != null)
                 {
-                    // The cast assumes a DWORD value; a value of another type throws here. The key
-                    // is not closed.
+                    // The cast assumes a DWORD value; a value of another type throws here.
                     int Result = (int)Key.GetValue("ShowLabTests", 0);
+                    Key.Close();
                     if (Result != 0) { return true; }
                 }
                 return false;

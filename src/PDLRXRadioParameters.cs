@@ -57,8 +57,9 @@ namespace ConfRadio {
             set {
                 channelSpacing = value;
                 // Spacing is one of the inputs to the modulation table, so changing it recomputes
-                // the modulation.
+                // the modulation, and FEC is checked against it.
                 UpdateModulation();
+                UpdateFEC();
             }
         }
 
@@ -91,8 +92,8 @@ namespace ConfRadio {
         ]
         public override AirlinkSpeedEnum AirlinkSpeed {
             get { return airlinkSpeed; }
-            // Only the modulation is recomputed here; FEC is left as it is.
-            set { airlinkSpeed = value; UpdateModulation(); }
+            // The modulation is recomputed, then FEC is checked against it.
+            set { airlinkSpeed = value; UpdateModulation(); UpdateFEC(); }
         }
 
         [
@@ -157,11 +158,12 @@ namespace ConfRadio {
             owner = "";
             scrambling = OnOff.Off;
             airlinkSpeed = AirlinkSpeedEnum.RF4800;
-            channelNumber = ChannelNumber;
+            channelNumber = 0;
             scrambling = OnOff.Off;
             forwardErrorCorrection = OnOff.Off;
             digisquelch = DigisquelchLevel.Low;
             baudRate = BaudRateLevel.Rate38400;
+            UpdateModulation();
         }
 
         public override void Set(RadioParameters values) {
@@ -169,10 +171,10 @@ namespace ConfRadio {
             if (values is PDLRXRadioParameters ) {
                 PDLRXRadioParameters radio = values as PDLRXRadioParameters;
                 Owner = radio.Owner;
-                // FEC is copied before Protocol, so the Protocol setter can still force it back to
-                // Off for the copied combination.
-                ForwardErrorCorrection = radio.ForwardErrorCorrection;
                 AirlinkSpeed = radio.AirlinkSpeed;
+                // FEC is copied after the speed and before Protocol, so the Protocol setter can
+                // still force it back to Off for the copied combination.
+                ForwardErrorCorrection = radio.ForwardErrorCorrection;
                 Protocol = radio.Protocol;
                 Digisquelch = radio.Digisquelch;
                 Scrambling = radio.Scrambling;

@@ -472,8 +472,10 @@ namespace ConfRadio
             if (status.Sending)
             {
                 OutputText(Radio.SetChannel);
-                // A channel with no TX frequency is refused before anything is sent.
-                if (frequencies[Parameters.ChannelNumber].TX == 0)
+                // A channel that is not in the table, or has no TX frequency, is refused before
+                // anything is sent.
+                int id = GetFrequencyId(frequencies, Parameters.ChannelNumber);
+                if (id == -1 || frequencies[id].TX == 0)
                 {
                     return (ResponseStatus.NOK);
                 }

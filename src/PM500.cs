@@ -188,12 +188,12 @@ namespace ConfRadio
                     // start frequency of element
                     if (indexFrqTable >= splittedText.Length)
                         return false;
-                    start = double.Parse(splittedText[indexFrqTable++]);
+                    start = double.Parse(splittedText[indexFrqTable++], System.Globalization.CultureInfo.InvariantCulture);
 
                     // end frequency of element
                     if (indexFrqTable >= splittedText.Length)
                         return false;
-                    stop = double.Parse(splittedText[indexFrqTable++]);
+                    stop = double.Parse(splittedText[indexFrqTable++], System.Globalization.CultureInfo.InvariantCulture);
 
                     // search same id to replace
                     int searchId = RadioConfiguration.GetFrequencyId(frequencies, id);
@@ -212,9 +212,8 @@ namespace ConfRadio
             }
             catch // parse failed
             {
-                // Catches parse failures from int.Parse and double.Parse; double.Parse uses the
-                // current culture, so a locale with a comma decimal separator can reject values
-                // like "12000.00".
+                // Catches parse failures from int.Parse and double.Parse, which reads the unit's
+                // dot-decimal values whatever the culture.
                 return false;
             }
 

@@ -325,8 +325,8 @@ namespace ConfRadio
 				}
 			}
 			// These updates run after the parameters are bound to the grid.
-			ConfigurationSheet.SelectedRadioConfiguration.Parameters.UpdateModulation();
-			ConfigurationSheet.SelectedRadioConfiguration.Parameters.UpdateFEC();
+			ConfigurationSheet.SelectedRadioConfiguration.Parameters?.UpdateModulation();
+			ConfigurationSheet.SelectedRadioConfiguration.Parameters?.UpdateFEC();
 			return true;
 		}
 
@@ -364,7 +364,8 @@ namespace ConfRadio
 			}
 
 			// Checks only if the panel type supports the country code parameter
-			if (ConfigurationSheet.SelectedRadioConfiguration.Parameters.CountryCodeSupported() &&
+			if (ConfigurationSheet.SelectedRadioConfiguration.Parameters != null &&
+				ConfigurationSheet.SelectedRadioConfiguration.Parameters.CountryCodeSupported() &&
 				(User.CurrentUser.Level != UserLevelEnum.EndUser) &&
 				(ConfigurationSheet.SelectedRadioConfiguration.Parameters.CountryCode == CountryCodeEnum.CC_RestOfTheWorld))
 			{
@@ -754,7 +755,7 @@ namespace ConfRadio
 				System.IO.Stream stream = null;
 				try
 				{
-					stream = File.Open(openFileDialog.FileName, FileMode.Open);
+					stream = File.Open(openFileDialog.FileName, FileMode.Open, FileAccess.Read);
 				}
 				catch
 				{

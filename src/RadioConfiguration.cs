@@ -634,10 +634,10 @@ namespace ConfRadio
 			// test does not run on doubles. With the default spacing, 0.0125 * 10000 gives 125,
 			// and 430.0125 gives 4300125, which divides by 125 with no remainder, so it is on
 			// spacing. 430.0100 gives 4300100, leaving 100, so it is out of channel spacing. The
-			// cast truncates, so a value whose double is a hair below the exact step can lose one
-			// unit and fail the check.
-			int dummyInt = (int)(value * 10000.0);
-			int dummyInt2 = (int)(AllowedFineTuning * 10000.0);
+			// products are rounded, so a value whose double is a hair below the exact step keeps
+			// its last unit.
+			int dummyInt = (int)Math.Round(value * 10000.0);
+			int dummyInt2 = (int)Math.Round(AllowedFineTuning * 10000.0);
 			int dummyInt3 = 0;
 
 			// The divisor comes from AllowedFineTuning. An override that returns less than 0.0001
@@ -661,8 +661,8 @@ namespace ConfRadio
 			int number = items.Length;
 
 			// Lists longer than 20 entries are shortened to a head and the last three. The head
-			// runs to the first text without a '.' plus three more; when every entry contains '.',
-			// the head is the whole list, so the last three appear twice.
+			// runs to the first text without a '.' plus three more, and stops before the last
+			// three.
 			if (number > 20)
 			{
 				int index = 0;
@@ -672,7 +672,7 @@ namespace ConfRadio
 					if (!items[index].Contains(".")) break;
 				}
 
-				return string.Join(", ", items, 0, Math.Min(index + 3, number)) + " ... " + string.Join(", ", items, number - 3, 3);
+				return string.Join(", ", items, 0, Math.Min(index + 3, number - 3)) + " ... " + string.Join(", ", items, number - 3, 3);
 			}
 			else
 			{
@@ -1778,11 +1778,9 @@ namespace ConfRadio
 			else
 			{
 				string response = status.Response;
-				// The single-command reset steps answer NEXTSTAGE on ACK, not OK. The base receive
-				// handler resends the same request with the next stage, and these steps send the
-				// same command again at every stage.
+				// The single-command reset steps end on their ACK.
 				if (!CheckString(response, "$PASHR,ACK")) return ResponseStatus.NOK;
-				return ResponseStatus.NEXTSTAGE;
+				return ResponseStatus.OK;
 			}
 		}
 
@@ -1799,7 +1797,7 @@ namespace ConfRadio
 			{
 				string response = status.Response;
 				if (!CheckString(response, "$PASHR,ACK")) return ResponseStatus.NOK;
-				return ResponseStatus.NEXTSTAGE;
+				return ResponseStatus.OK;
 			}
 		}
 
@@ -1816,7 +1814,7 @@ namespace ConfRadio
 			{
 				string response = status.Response;
 				if (!CheckString(response, "$PASHR,ACK")) return ResponseStatus.NOK;
-				return ResponseStatus.NEXTSTAGE;
+				return ResponseStatus.OK;
 			}
 		}
 

@@ -231,8 +231,9 @@ namespace ConfRadio
             // On rafraichit le fond et on entoure le texte du focus si nécessaire
             e.DrawBackground();
             e.DrawFocusRectangle();
-            e.Graphics.DrawString(this.radioListBox.Items[e.Index].ToString(),
-                e.Font, new SolidBrush(textcolor), e.Bounds);
+            using (SolidBrush brush = new SolidBrush(textcolor))
+                e.Graphics.DrawString(this.radioListBox.Items[e.Index].ToString(),
+                    e.Font, brush, e.Bounds);
         }
 
         private void radioListBox_DoubleClick(object sender, EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ConfRadio.Tests
@@ -115,11 +116,18 @@ namespace ConfRadio.Tests
                 sheet.Next();
                 Assert.Equal(0, sheet.CurrentPageIndex);        // MDL RX needs a unit
                 sheet.Pick(tx, GNSSUnit.DirectToRadio);
+                sheet.SerialPort.PortName = line.Port;          // a port the system does not list
                 sheet.Next();
+                sheet.PortSettings();
+                Assert.Equal(line.Port, sheet.SerialPort.PortName);
+                Assert.Single(sheet.Messages);                  // the settings dialog, closed
+                sheet.Messages.Clear();
                 sheet.Back();
                 Assert.Equal(0, sheet.CurrentPageIndex);
                 Wizard.Detect(tx, GNSSUnit.DirectToRadio, line, sheet);
                 sheet.Next();
+                // The end user edits no TX frequency.
+                Assert.True(sheet.FrequencyGrid.Columns.Cast<DataGridViewColumn>().Single(c => c.DataPropertyName == "TX").ReadOnly);
                 tx.Parameters.ChannelNumber = 99;
                 sheet.Next();
                 Wizard.Pump(() => sheet.Messages.Count > 0, 5, () => "no message");
@@ -132,6 +140,7 @@ namespace ConfRadio.Tests
                 Assert.Equal(5, sheet.CurrentPageIndex);
                 Assert.Equal(string.Join("\r\n", tx.Summary), sheet.SummaryText.Replace("\r\n", "\n").Replace("\n", "\r\n"));
                 Assert.Contains(Resources.Summary.StateSuccessful, sheet.SummaryText);
+                Assert.Contains(string.Format("{0,-30} : {1}", Resources.Summary.CallSignActivation, tx.Parameters.EnableCallSign ? YesNo.Yes : YesNo.No), tx.Summary);
             }
         }
 
@@ -171,6 +180,7 @@ namespace ConfRadio.Tests
                 if (p is MGLTXRadioParameters) p.CenterFrequency = 445;
                 if (p is MDLRXLabTestParameters) { ((MDLRXLabTestParameters)p).Average = 3; ((MDLRXLabTestParameters)p).Channel = 4; }
                 if (p is ADLRXOLabTestParameters) ((ADLRXOLabTestParameters)p).Wait = 2;
+                if (p is PDLRXRadioParameters) { p.AirlinkSpeed = AirlinkSpeedEnum.RF4800; p.Protocol = ProtocolEnum.DSNP; p.ForwardErrorCorrection = OnOff.On; }
                 if (saved.RadioType != RadioConfiguration.TxRxType.Tx) saved.Frequencies[1].RX = 444.0125;
 
                 var file = new MemoryStream();

@@ -36,6 +36,52 @@ namespace ConfRadio.Tests
             Assert.Equal(RadioConfiguration.CheckFrequencyState.OK, cfg.CheckFrequency(445.5125));
             Assert.Equal(RadioConfiguration.CheckFrequencyState.OutOfChannelSpacing, cfg.CheckFrequency(445.51));
             Assert.Equal(RadioConfiguration.CheckFrequencyState.OK, cfg.CheckFrequency(433.0375));
+            double stepped = 410.0;
+            for (int n = 0; n < 3; n++) stepped += 0.0125;      // 410.03749999999997
+            Assert.Equal(RadioConfiguration.CheckFrequencyState.OK, cfg.CheckFrequency(stepped));
+        }
+
+        [Fact]
+        public void Parameters_FEC_off_where_speed_or_spacing_forbid_it_and_Clear()
+        {
+            var pdl = new PDLRXRadioParameters { Protocol = ProtocolEnum.DSNP, ForwardErrorCorrection = OnOff.On, ChannelNumber = 5 };
+            pdl.AirlinkSpeed = AirlinkSpeedEnum.RF9600;         // DSNP has no 9600
+            Assert.Equal(AirlinkModulationEnum.INVALID, pdl.AirlinkModulation);
+            Assert.Equal(OnOff.Off, pdl.ForwardErrorCorrection);
+            pdl.Clear();
+            Assert.Equal(0, pdl.ChannelNumber);
+
+            var adl = new ADLRXORadioParameters { ChannelSpacing = ChannelSpacingEnum.KHZ12_5, Protocol = ProtocolEnum.SATEL, AirlinkSpeed = AirlinkSpeedEnum.RF9600 };
+            adl.ForwardErrorCorrection = OnOff.On;
+            adl.ChannelSpacing = ChannelSpacingEnum.KHZ25_0;     // SATEL on 25 kHz only at 19200
+            Assert.Equal(OnOff.Off, adl.ForwardErrorCorrection);
+            adl.ChannelSpacing = ChannelSpacingEnum.KHZ12_5;
+            adl.ForwardErrorCorrection = OnOff.On;
+            adl.AirlinkSpeed = AirlinkSpeedEnum.RF16000;
+            Assert.Equal(OnOff.Off, adl.ForwardErrorCorrection);
+        }
+
+        [Fact]
+        public void Wire_values_are_dot_decimal_under_a_comma_locale()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                Assert.Equal("ATS200=444.0125", MDL.CommandSet(200, 444.0125));
+                Assert.Equal("444.5000", MDL.Value(444.5));
+                double d; float f;
+                Assert.True(MDL.ReadValue(250, "S250=444.5000", out d)); Assert.Equal(444.5, d);
+                var table = Enumerable.Range(0, 2).Select(n => new RadioFrequencyChannel(n)).ToList();
+                Assert.True(MDL.ReadFrequencyTable(200, "S200=441.0000 443.0125", ref table));
+                Assert.Equal(new[] { 441.0, 443.0125 }, table.Select(c => c.RX));
+                Assert.True(MDL.GetSoftwareVersionNumber("V01.07x", out f)); Assert.Equal(1.07f, f);
+                Assert.True(new ADLRXORadioParameters { FirmwareRevision = "V3.10(B)" }.CountryCodeSupported());
+                table = Enumerable.Range(0, 1).Select(n => Ch(n, 450, 450)).ToList();
+                Assert.True(PM500.ReadFrequencyTable("$PASHR,RDP,CHT,A,1,0,443.0000,443.5000*28", ref table));
+                Assert.Equal(443.5, table[0].TX);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -145,6 +191,30 @@ namespace ConfRadio.Tests
             Feed(b, "D\r\n$PASHR,NAK*30");
             Assert.Equal(DataStatusEnum.Found, b.Status);
             Assert.Equal("$PASHR,ACK*3D", b.FoundedData);
+        }
+
+        /// <summary>A reply is Running while the buffer ends with its start, Found once it ends with it whole.</summary>
+        class Endings : DataBuffer
+        {
+            public Endings(params string[] expected) : base(expected) { }
+            protected override DataStatusEnum Search(string expected)
+            {
+                string text = Data.ToString();
+                if (text.EndsWith(expected)) { foundedData = expected; return DataStatusEnum.Found; }
+                for (int n = expected.Length - 1; n > 0; n--) if (text.EndsWith(expected.Substring(0, n))) return DataStatusEnum.Running;
+                return DataStatusEnum.None;
+            }
+        }
+
+        [Fact]
+        public void DataBuffer_tries_the_other_replies_after_a_partial_match()
+        {
+            var b = new Endings("OK", "ERROR");
+            b.AddData("O");
+            Assert.Equal(DataStatusEnum.Running, b.Status);
+            b.AddData("ERROR");
+            Assert.Equal(DataStatusEnum.Found, b.Status);
+            Assert.Equal("ERROR", b.FoundedData);
         }
 
         [Fact]
@@ -399,6 +469,47 @@ namespace ConfRadio.Tests
             public void SetEOL(string requestEOL, string responseEOL, ReadStrategyType readStrategy) { }
             public void SendRequest(int delay, string request, int timeout) { Log.Add(request); }
             public void OnAckReceived(bool ack, bool ignore, bool warning) { Log.Add(ack ? "ack" : "nak"); }
+        }
+
+        /// <summary>The unit's port put back as three steps, each a single command.</summary>
+        class PortResets : Scripted
+        {
+            protected override void SetProgrammingSteps()
+            {
+                ClearProgrammingSteps();
+                AddProgrammingStep(ProgrammingStepEnum.UnitResetPortModeToRadio);
+                AddProgrammingStep(ProgrammingStepEnum.UnitResetPortBaudRateToRadio);
+                AddProgrammingStep(ProgrammingStepEnum.UnitResetPortRtsCtsToRadio, ResponseStatus.ENDOK);
+            }
+        }
+
+        [Fact]
+        public void Steps_end_as_their_replies_say()
+        {
+            var resets = new PortResets();
+            var rm = new Recorder();
+            resets.Start(rm);
+            for (int n = 0; n < 3 && resets.CurrentState != RadioConfiguration.State.Successful; n++)
+            {
+                resets.OnResponseReceived("$PASHR,ACK*3D");
+                resets.Continue(rm);
+            }
+            Assert.Equal(RadioConfiguration.State.Successful, resets.CurrentState);
+            Assert.Equal(new[] { "MDP", "ack", "PRT", "ack", "CTS", "ack" }, rm.Log.Select(l => l.StartsWith("$") ? l.Substring(7, 3) : l));
+
+            // A power reply that cannot be read fails the Vantage Pro's step.
+            var pro = new ADLVantageProRadioConfiguration();
+            Assert.Equal(ResponseStatus.NOK, pro.RadioGetTxPower(new ProgrammingStatus { Sending = false, Response = "$PASHR,NAK*30" }));
+
+            // The PDL TX channel is found by its number, wherever it stands in the table.
+            var tx = new PDLTXRadioConfiguration();
+            tx.Start(rm);
+            tx.Frequencies.Reverse();
+            tx.Frequencies.ForEach(c => c.TX = c.Channel == 3 ? 444.0 : 0);
+            tx.Parameters.ChannelNumber = 3;
+            Assert.Equal(ResponseStatus.PENDING, tx.RadioSetChannelNumber(new ProgrammingStatus { Sending = true }));
+            tx.Parameters.ChannelNumber = 20;
+            Assert.Equal(ResponseStatus.NOK, tx.RadioSetChannelNumber(new ProgrammingStatus { Sending = true }));
         }
 
         [Fact]

@@ -87,6 +87,8 @@ namespace ConfRadio.Tests
         public void Cancel() { cancelButton.PerformClick(); }
         public void Finish() { finishButton.PerformClick(); }
         public bool BackEnabled { get { return backButton.Enabled; } }
+        public void PortSettings() { Field<Button>(connectionPage, "comPortSettingsButton").PerformClick(); }
+        public DataGridView FrequencyGrid { get { return Field<DataGridView>(parameterPage, "frequenciesDataGridView"); } }
 
         protected override void Dispose(bool disposing)
         {
