@@ -29,7 +29,7 @@ namespace ConfRadio
         }
         public static string CommandSet(int register, double value, string format)
         {
-            return CommandSet(register, value.ToString(format, System.Globalization.CultureInfo.InvariantCulture));
+            return CommandSet(register, Value(value, format));
         }
         public static string CommandSet(int register, DateTime value)
         {
