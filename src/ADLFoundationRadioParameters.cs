@@ -277,8 +277,8 @@ namespace ConfRadio
 
                     case "ForwardErrorCorrection":
                         rpd = new RadioPropertyDecriptor(pd);
-                        PacificCrest task = new ADL();
-                        rpd.IsUserReadOnly = (task.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off);
+                        PacificCrest pc = new ADL();
+                        rpd.IsUserReadOnly = (pc.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off);
                         propertyDescriptorCollection.Add(rpd);
                         break;
 

@@ -334,10 +334,10 @@ namespace ConfRadio
 
                     case "ForwardErrorCorrection":
                         rpd = new RadioPropertyDecriptor(pd);
-                        PacificCrest task = new ADL();
+                        PacificCrest pc = new ADL();
                         // FEC is locked whenever the current modulation and protocol cannot use
                         // it, which matches the rule applied in UpdateFEC.
-                        rpd.IsUserReadOnly = (task.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off);
+                        rpd.IsUserReadOnly = (pc.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off);
                         propertyDescriptorCollection.Add(rpd);
                         break;
 
@@ -450,11 +450,11 @@ namespace ConfRadio
         /// </summary>
         public override void UpdateFEC()
         {
-            PacificCrest task = new ADL();
+            PacificCrest pc = new ADL();
 
             // FEC is only ever switched off here, never on. Where it is allowed, the user's choice
             // is kept.
-            if (task.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off)
+            if (pc.ComputeFEC(AirlinkModulation, Protocol) == OnOff.Off)
             {
                 forwardErrorCorrection = OnOff.Off;
             }
