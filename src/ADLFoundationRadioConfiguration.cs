@@ -471,7 +471,7 @@ namespace ConfRadio
 
         public override ResponseStatus RadioSetProtocol(ProgrammingStatus status)
         {
-            bool responseStatus;
+            bool accepted;
 
             if (status.Sending)
             {
@@ -482,12 +482,12 @@ namespace ConfRadio
             }
             else
             {
-                responseStatus = CheckString(status.Response, PacCrest.Response(135, 4, 135, 0));
+                accepted = CheckString(status.Response, PacCrest.Response(135, 4, 135, 0));
                 // For U_Link, a status byte of 1 is also accepted as success; every other protocol
                 // needs 0.
-                if (!responseStatus && (Parameters.Protocol == ProtocolEnum.U_Link))
-                    responseStatus = CheckString(status.Response, PacCrest.Response(135, 4, 135, 1));
-                if (!responseStatus)
+                if (!accepted && (Parameters.Protocol == ProtocolEnum.U_Link))
+                    accepted = CheckString(status.Response, PacCrest.Response(135, 4, 135, 1));
+                if (!accepted)
                     return ResponseStatus.NOK;
                 return ResponseStatus.OK;
             }

@@ -231,25 +231,25 @@ namespace ConfRadio
         {
             if (values is ADLFoundationRadioParameters)
             {
-                ADLFoundationRadioParameters advanced = values as ADLFoundationRadioParameters;
+                ADLFoundationRadioParameters parameters = values as ADLFoundationRadioParameters;
                 // Workaround for keep the values
-                Owner = advanced.Owner;
+                Owner = parameters.Owner;
                 if (User.CurrentUser.Level != UserLevelEnum.EndUser)
                 {
-                    ChannelSpacing = advanced.ChannelSpacing;
-                    CountryCode = advanced.CountryCode;
+                    ChannelSpacing = parameters.ChannelSpacing;
+                    CountryCode = parameters.CountryCode;
                 }
-                AirlinkSpeed = advanced.AirlinkSpeed;
-                ForwardErrorCorrection = advanced.ForwardErrorCorrection;
-                Protocol = advanced.Protocol;
-                Digisquelch = advanced.Digisquelch;
-                Scrambling = advanced.Scrambling;
-                ChannelNumber = advanced.ChannelNumber;
-                CSMA = advanced.CSMA;
-                CallSign = advanced.CallSign;
+                AirlinkSpeed = parameters.AirlinkSpeed;
+                ForwardErrorCorrection = parameters.ForwardErrorCorrection;
+                Protocol = parameters.Protocol;
+                Digisquelch = parameters.Digisquelch;
+                Scrambling = parameters.Scrambling;
+                ChannelNumber = parameters.ChannelNumber;
+                CSMA = parameters.CSMA;
+                CallSign = parameters.CallSign;
                 // The field is set directly, and TxPowerLimit is not copied here.
-                txPower = advanced.TxPower;
-                BaudRate = advanced.BaudRate;
+                txPower = parameters.TxPower;
+                BaudRate = parameters.BaudRate;
             }
         }
         #endregion

@@ -28,11 +28,11 @@ namespace ConfRadio
         {
             if (values is ADLRXOLabTestParameters)
             {
-                ADLRXOLabTestParameters advanced = values as ADLRXOLabTestParameters;
+                ADLRXOLabTestParameters parameters = values as ADLRXOLabTestParameters;
                 // Workaround for keep the values
-                ChannelNumber = advanced.ChannelNumber;
-                InputFileName = advanced.InputFileName;
-                Wait = advanced.Wait;
+                ChannelNumber = parameters.ChannelNumber;
+                InputFileName = parameters.InputFileName;
+                Wait = parameters.Wait;
             }
         }
         #endregion

@@ -11,7 +11,7 @@ namespace ConfRadio
 		/// This field hides the base parameters. GetParameters returns it, so Parameters refers to
 		/// ADLRXO parameters.
 		/// </summary>
-		protected ADLRXORadioParameters g=new ADLRXORadioParameters();  //Replace PDLRXRadioParameters by ADLRXORadioParameters
+		protected ADLRXORadioParameters adlRxoRadioParameters=new ADLRXORadioParameters();  //Replace PDLRXRadioParameters by ADLRXORadioParameters
 		
 	/**************************************************************/
 		///<summary>
@@ -104,7 +104,7 @@ namespace ConfRadio
 		///</remarks>
 		protected override RadioParameters GetParameters()
 		{
-			return g;
+			return adlRxoRadioParameters;
 		}
 
         /**************************************************************/
@@ -445,12 +445,12 @@ namespace ConfRadio
 		{	
 			try
 			{
-				// Stages 1..Count read the RX table (read code 58, fix byte 186); later stages
+				// Stages 1..Count read the RX table (read code 58, reply byte 186); later stages
 				// read the TX table (56, 184). Example with 32 channels: stage 33 reads TX channel
 				// 1.
 				bool rx        = CurrentRequestStage<=frequencies.Count;
 				byte command   = (byte)(rx?58:56);
-				byte parameter = (byte)(rx?186:184);
+				byte reply     = (byte)(rx?186:184);
 				// The channel index is 1-based for both halves: stage 40 with 32 channels gives TX
 				// index 8.
 				int index = rx?CurrentRequestStage:CurrentRequestStage-frequencies.Count;
@@ -465,7 +465,7 @@ namespace ConfRadio
 						OutputText(CurrentRequestStage==frequencies.Count+1?"\r\n":"");
 					}
 					DataBuffer=new DataBufferPashr(new string[] { "$PASHR," });
-					SendRequest(PacCrest.Command(parameter,8,command,(byte)index));
+					SendRequest(PacCrest.Command(reply,8,command,(byte)index));
 					return ResponseStatus.PENDING;
 				}
 				else // Receiving
@@ -638,15 +638,13 @@ namespace ConfRadio
 			{
 				return ResponseStatus.SKIP;
 			}
-			int timeOut;
 			if(status.Sending) // Sending
 			{
 				OutputText(Resources.Radio.GetCountryCode);
 				DataBuffer=new DataBufferPashr(new string[] { "$PASHR," });
 				// Talking straight to the radio gets a 5000 ms timeout. Going through a GNSS unit
 				// gets 10000 ms. The test compares references, not values.
-				timeOut=(object)GNSSUnit==(object)GNSSUnit.DirectToRadio?5000:10000;
-				SendRequest(PacCrest.Command((byte)240,4,(byte)112,(byte)34),timeOut);
+				SendRequest(PacCrest.Command((byte)240,4,(byte)112,(byte)34),GNSSUnit==GNSSUnit.DirectToRadio?5000:10000);
 				return ResponseStatus.PENDING;
 			}
 			else // Receiving
@@ -786,7 +784,7 @@ namespace ConfRadio
 				rx = CurrentRequestStage<=frequencies.Count;
 
 				byte cmd= (byte)(rx? 57 : 55);
-				byte fix= (byte)(rx? 185 : 183);
+				byte reply= (byte)(rx? 185 : 183);
 				if(status.Sending) // Sending
 				{
 					DataBuffer = new DataBufferPashr(new string[] { "$PASHR," });
@@ -800,12 +798,12 @@ namespace ConfRadio
 						if(rx && ch.FreqByte(0)==0 && ch.FreqByte(1)==0 && ch.FreqByte(2)==0 && ch.FreqByte(3)==0)
 						{
 							cmd=0x70;
-							fix=0xF0;
-							SendRequest(PacCrest.Command(fix,4,cmd,(byte)1,(byte)CurrentRequestStage));
+							reply=0xF0;
+							SendRequest(PacCrest.Command(reply,4,cmd,(byte)1,(byte)CurrentRequestStage));
 						}
 						else
 						{
-						SendRequest(PacCrest.Command(fix,4,cmd,ch.ChannelByte,ch.FreqByte(3),ch.FreqByte(2),ch.FreqByte(1),ch.FreqByte(0)));
+						SendRequest(PacCrest.Command(reply,4,cmd,ch.ChannelByte,ch.FreqByte(3),ch.FreqByte(2),ch.FreqByte(1),ch.FreqByte(0)));
 						}
 					}
 					else
@@ -823,7 +821,7 @@ namespace ConfRadio
 						// channels writes entry 0.
 						RadioFrequencyChannel freqNfo=frequencies[CurrentRequestStage-frequencies.Count-1];
 						PacificCrest.Channel ch=freqNfo.TXEnabled?new PacificCrest.Channel(freqNfo.Channel,freqNfo.TX):new PacificCrest.Channel(freqNfo.Channel);
-						SendRequest(PacCrest.Command(fix,4,cmd,ch.ChannelByte,ch.FreqByte(3),ch.FreqByte(2),ch.FreqByte(1),ch.FreqByte(0)));
+						SendRequest(PacCrest.Command(reply,4,cmd,ch.ChannelByte,ch.FreqByte(3),ch.FreqByte(2),ch.FreqByte(1),ch.FreqByte(0)));
 					}
 					return ResponseStatus.PENDING;
 				}
@@ -836,7 +834,7 @@ namespace ConfRadio
 					// A rejected write is not fatal. The channel is disabled in the local table
 					// after a warning, so the later summary and CheckChannelNumber do not show it
 					// as usable.
-					if(!CheckString(status.Response, PacCrest.Response(fix,4,fix,(byte)0)))
+					if(!CheckString(status.Response, PacCrest.Response(reply,4,reply,(byte)0)))
 					{
 						if(rx)
 						{

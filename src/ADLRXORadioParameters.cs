@@ -293,24 +293,24 @@ namespace ConfRadio
         {
             if (values is ADLRXORadioParameters)
             {
-                ADLRXORadioParameters advanced = values as ADLRXORadioParameters;
+                ADLRXORadioParameters parameters = values as ADLRXORadioParameters;
                 // Workaround for keep the values
-                Owner = advanced.Owner;
+                Owner = parameters.Owner;
                 // End users cannot change spacing or country code, so their current values are
                 // kept.
                 if (User.CurrentUser.Level != UserLevelEnum.EndUser)
                 {
-                    ChannelSpacing = advanced.ChannelSpacing;
-                    CountryCode = advanced.CountryCode;
+                    ChannelSpacing = parameters.ChannelSpacing;
+                    CountryCode = parameters.CountryCode;
                 }
                 // AirlinkSpeed comes before Protocol, and FEC between them: the Protocol setter
                 // checks FEC last, on the copied combination, and may force it back off.
-                AirlinkSpeed = advanced.AirlinkSpeed;
-                ForwardErrorCorrection = advanced.ForwardErrorCorrection;
-                Protocol = advanced.Protocol;
-                Digisquelch = advanced.Digisquelch;
-                Scrambling = advanced.Scrambling;
-                ChannelNumber = advanced.ChannelNumber;
+                AirlinkSpeed = parameters.AirlinkSpeed;
+                ForwardErrorCorrection = parameters.ForwardErrorCorrection;
+                Protocol = parameters.Protocol;
+                Digisquelch = parameters.Digisquelch;
+                Scrambling = parameters.Scrambling;
+                ChannelNumber = parameters.ChannelNumber;
             }
         }
         #endregion

@@ -241,8 +241,7 @@ namespace ConfRadio
 				// a single message.
 				OutputText(CurrentRequestStage == 1 ? String.Format(Resources.Unit.SetPortToRadio, PortName) : "");
 			
-				string[] events = { "$PASHR," };
-				this.DataBuffer = new DataBufferPashr(events);
+				this.DataBuffer = new DataBufferPashr("$PASHR,");
 
 				// The three stages send in this order: port protocol, then turning off CTS
 				// handshaking, then 38400 baud. Stages 1 and 2 go on to the next stage on ACK and
@@ -295,8 +294,7 @@ namespace ConfRadio
 				if(CurrentRequestTry == 1 && CurrentRequestStage == 1) System.Threading.Thread.Sleep(5000);/*5s*/
 				OutputText( Resources.Unit.SelectRadio );
 			
-				string[] events = { "$PASHR," };
-				this.DataBuffer = new DataBufferPashr(events);
+				this.DataBuffer = new DataBufferPashr("$PASHR,");
 				// This request gets a 1000 timeout argument, unlike the port-setting requests.
 				SendRequest(1000, PM500.CommandS(
 					String.Format("RDP,TYP,{0},{1}", PacCrest.PortName, PacCrest.RadioModel) ) );
@@ -305,8 +303,7 @@ namespace ConfRadio
 			}
 			else
 			{
-				string receivedString = status.Response;
-				if ( !CheckString(receivedString,"$PASHR,ACK") )
+				if ( !CheckString(status.Response,"$PASHR,ACK") )
 					return(ResponseStatus.NOK);	
 				return(ResponseStatus.OK);
 			}
@@ -317,8 +314,7 @@ namespace ConfRadio
 			if(status.Sending)
 			{
 				OutputText(CurrentRequestTry == 1 && CurrentRequestStage == 1 ? Resources.Unit.CheckRadio : "");
-				string[] events = { "$PASHR," };
-				this.DataBuffer = new DataBufferPashr(events);
+				this.DataBuffer = new DataBufferPashr("$PASHR,");
 				
 				// The baud-rate sequence starts over only on the first try. Retries from TRYAGAIN
 				// keep the enumerator, so each retry moves on to the next rate.

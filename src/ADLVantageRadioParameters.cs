@@ -162,29 +162,29 @@ namespace ConfRadio
 			// fails the type check.
 			if (values is ADLVantageRadioParameters)
 			{
-				ADLVantageRadioParameters Values = values as ADLVantageRadioParameters;
-				Owner = Values.Owner;
+				ADLVantageRadioParameters parameters = values as ADLVantageRadioParameters;
+				Owner = parameters.Owner;
 				// End users cannot copy channel spacing, country code or the Tx power limit, so
 				// the radio keeps its own values for these.
 				if(ConfRadio.User.CurrentUser.Level != UserLevelEnum.EndUser)
 				{
-					ChannelSpacing = Values.ChannelSpacing;
-					CountryCode = Values.CountryCode;
+					ChannelSpacing = parameters.ChannelSpacing;
+					CountryCode = parameters.CountryCode;
 				}
-				AirlinkSpeed = Values.AirlinkSpeed;				
-				ForwardErrorCorrection = Values.ForwardErrorCorrection;
-				Protocol = Values.Protocol;
-				Digisquelch = Values.Digisquelch;
-				Scrambling = Values.Scrambling;
-				ChannelNumber = Values.ChannelNumber;
-				CSMA = Values.CSMA;
-				CallSign = Values.CallSign;
+				AirlinkSpeed = parameters.AirlinkSpeed;				
+				ForwardErrorCorrection = parameters.ForwardErrorCorrection;
+				Protocol = parameters.Protocol;
+				Digisquelch = parameters.Digisquelch;
+				Scrambling = parameters.Scrambling;
+				ChannelNumber = parameters.ChannelNumber;
+				CSMA = parameters.CSMA;
+				CallSign = parameters.CallSign;
 				if(ConfRadio.User.CurrentUser.Level != UserLevelEnum.EndUser)
 				{
-					TxPowerLimit = Values.TxPowerLimit;
+					TxPowerLimit = parameters.TxPowerLimit;
 				}
-				TxPower = Values.TxPower;
-				BaudRate = Values.BaudRate;
+				TxPower = parameters.TxPower;
+				BaudRate = parameters.BaudRate;
 			}
 		}
 	}
@@ -356,34 +356,34 @@ namespace ConfRadio
 		{
 			if (values is ADLVantageProRadioParameters)
 			{
-				ADLVantageRadioParameters Values = values as ADLVantageRadioParameters;
-				Owner = Values.Owner;
+				ADLVantageRadioParameters parameters = values as ADLVantageRadioParameters;
+				Owner = parameters.Owner;
 				if(ConfRadio.User.CurrentUser.Level != UserLevelEnum.EndUser)
 				{
-					ChannelSpacing = Values.ChannelSpacing;
-					CountryCode = Values.CountryCode;
+					ChannelSpacing = parameters.ChannelSpacing;
+					CountryCode = parameters.CountryCode;
 				}
 
-				AirlinkSpeed = Values.AirlinkSpeed;				
-				ForwardErrorCorrection = Values.ForwardErrorCorrection;
-				Protocol = Values.Protocol;
-				Digisquelch = Values.Digisquelch;
-				Scrambling = Values.Scrambling;
-				ChannelNumber = Values.ChannelNumber;
-				CSMA = Values.CSMA;
-				CallSign = Values.CallSign;
+				AirlinkSpeed = parameters.AirlinkSpeed;				
+				ForwardErrorCorrection = parameters.ForwardErrorCorrection;
+				Protocol = parameters.Protocol;
+				Digisquelch = parameters.Digisquelch;
+				Scrambling = parameters.Scrambling;
+				ChannelNumber = parameters.ChannelNumber;
+				CSMA = parameters.CSMA;
+				CallSign = parameters.CallSign;
 				// End users cannot change levels 2 to 5, just as GetProperties() makes them
 				// read-only; they can still pick which level is current.
 				if(ConfRadio.User.CurrentUser.Level != UserLevelEnum.EndUser)
 				{
 
-					AdvancedTxPowerLevel2 = Values.AdvancedTxPowerLevel2;
-					AdvancedTxPowerLevel3 = Values.AdvancedTxPowerLevel3;
-					AdvancedTxPowerLevel4 = Values.AdvancedTxPowerLevel4;
-					AdvancedTxPowerLevel5 = Values.AdvancedTxPowerLevel5;
+					AdvancedTxPowerLevel2 = parameters.AdvancedTxPowerLevel2;
+					AdvancedTxPowerLevel3 = parameters.AdvancedTxPowerLevel3;
+					AdvancedTxPowerLevel4 = parameters.AdvancedTxPowerLevel4;
+					AdvancedTxPowerLevel5 = parameters.AdvancedTxPowerLevel5;
 				}
-				AdvancedTxCurrentPowerLevel = Values.AdvancedTxCurrentPowerLevel;
-				BaudRate = Values.BaudRate;
+				AdvancedTxCurrentPowerLevel = parameters.AdvancedTxCurrentPowerLevel;
+				BaudRate = parameters.BaudRate;
 			}
 		}
 		
@@ -394,7 +394,7 @@ namespace ConfRadio
 		public override PropertyDescriptorCollection GetProperties()
 		{
 			PropertyDescriptorCollection col = new PropertyDescriptorCollection(null);
-			RadioPropertyDecriptor decriptor = null;
+			RadioPropertyDecriptor descriptor = null;
 			foreach(PropertyDescriptor prop in base.GetProperties())
 			{
 				switch(prop.Name)
@@ -406,9 +406,9 @@ namespace ConfRadio
 						// Levels 2 to 5 are wrapped so that they become read-only for end users
 						// only. This is checked each time the list is built, so it follows the
 						// current user.
-						decriptor = new RadioParameters.RadioPropertyDecriptor(prop);
-						decriptor.IsUserReadOnly = User.CurrentUser.Level == UserLevelEnum.EndUser;
-						col.Add(decriptor);
+						descriptor = new RadioParameters.RadioPropertyDecriptor(prop);
+						descriptor.IsUserReadOnly = User.CurrentUser.Level == UserLevelEnum.EndUser;
+						col.Add(descriptor);
 						break;
 					case "TxPowerLimit" :
 						break;

@@ -197,26 +197,26 @@ namespace ConfRadio
         {
             if (values is MDLTXRadioParameters)
             {
-                MDLTXRadioParameters mdlve = values as MDLTXRadioParameters;
-                Owner = mdlve.Owner;
+                MDLTXRadioParameters parameters = values as MDLTXRadioParameters;
+                Owner = parameters.Owner;
                 if (User.CurrentUser.Level == UserLevelEnum.Manufacturer)
-                    CenterFrequency = mdlve.CenterFrequency;
+                    CenterFrequency = parameters.CenterFrequency;
                 if (User.CurrentUser.Level != UserLevelEnum.EndUser)
-                    RFOutputLevel = mdlve.RFOutputLevel;
-                RSSIThreshold = mdlve.RSSIThreshold;
+                    RFOutputLevel = parameters.RFOutputLevel;
+                RSSIThreshold = parameters.RSSIThreshold;
                 // USAOnly sets CSMA and EnableCallSign from the source's combined state. The two
                 // lines after it then overwrite them with the source's exact values, so this order
                 // must stay.
-                USAOnly = mdlve.USAOnly;
-                CSMA = mdlve.CSMA;
-                EnableCallSign = mdlve.EnableCallSign;
+                USAOnly = parameters.USAOnly;
+                CSMA = parameters.CSMA;
+                EnableCallSign = parameters.EnableCallSign;
                 // The source getter returns empty while its call sign is disabled, so in that case
                 // the stored call sign here is blanked.
-                CallSign = mdlve.CallSign;
-                Protocol = mdlve.Protocol;
-                AirlinkSpeed = mdlve.AirlinkSpeed;
-                ChannelNumber = mdlve.ChannelNumber;
-                Squelch = mdlve.Squelch;
+                CallSign = parameters.CallSign;
+                Protocol = parameters.Protocol;
+                AirlinkSpeed = parameters.AirlinkSpeed;
+                ChannelNumber = parameters.ChannelNumber;
+                Squelch = parameters.Squelch;
             }
         }
 
