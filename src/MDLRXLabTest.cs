@@ -70,7 +70,6 @@ namespace ConfRadio
 		/// <returns>RadioConfiguration.STATE</returns>
 		protected override RadioConfiguration.State SendRequest(int requestID)
 		{
-			MDLRXLabTestParameters mdlRxParameters = Parameters as MDLRXLabTestParameters;
 			LabTestStep labtestStep = (LabTestStep)requestID;
 
 			switch (labtestStep)
@@ -219,7 +218,6 @@ namespace ConfRadio
 		/// <returns>ResponseStatus</returns>
 		protected override ResponseStatus CheckResponse(int requestID, string response)
 		{
-			MDLRXLabTestParameters mdlRxParameters = Parameters as MDLRXLabTestParameters;
 			LabTestStep labtestStep = (LabTestStep)requestID;
 
 			switch (labtestStep)
@@ -247,8 +245,8 @@ namespace ConfRadio
 								mdlRxParameters.CenterFrequency = 440;
 							}
 							// Allowed range is centre ±3, e.g. 440 gives 437 to 443.
-							lowestFrequency = mdlRxParameters.CenterFrequency - 3;
-							highestFrequency = mdlRxParameters.CenterFrequency + 3;
+							lowestFrequency = mdlRxParameters.CenterFrequency - MDL.HalfFrequencyBand;
+							highestFrequency = mdlRxParameters.CenterFrequency + MDL.HalfFrequencyBand;
 							return ResponseStatus.OK;
 						}
 					}

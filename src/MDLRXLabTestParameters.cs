@@ -38,12 +38,12 @@ namespace ConfRadio
         #endregion
 
         #region CenterFrequency
-        protected double centerFrequency = 444.0;
+        protected double centerFrequency = MDL.DefaultCenterFrequency;
 
         /// <summary>
         /// Read from the radio by the test, so it is only shown.
         /// </summary>
-        [DefaultValue(444.0)]
+        [DefaultValue(MDL.DefaultCenterFrequency)]
         [DisplayName("Center Frequency")]
         [ReadOnly(true)]
         [Browsable(true)]

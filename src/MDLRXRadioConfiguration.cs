@@ -12,7 +12,7 @@ namespace ConfRadio
 		/// <summary>
 		/// The current parameters
 		/// </summary>
-		protected MDLRXRadioParameters h = new MDLRXRadioParameters();
+		protected MDLRXRadioParameters mdlRxRadioParameters = new MDLRXRadioParameters();
 
 
 		/// <summary>
@@ -100,7 +100,7 @@ namespace ConfRadio
 		/// <returns>the parameters</returns>
 		protected override RadioParameters GetParameters()
 		{
-			return h;
+			return mdlRxRadioParameters;
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace ConfRadio
 		{
 			// The band spans the centre frequency plus or minus 3.0 MHz. For example, a centre of
 			// 444.0 gives 441.0 to 447.0.
-			get { return Parameters.CenterFrequency - 3.0; }
+			get { return Parameters.CenterFrequency - MDL.HalfFrequencyBand; }
 		}
 
 		/// <summary>
@@ -118,7 +118,7 @@ namespace ConfRadio
 		/// </summary>
 		public override double HighestFrequency
 		{
-			get { return Parameters.CenterFrequency + 3.0; }
+			get { return Parameters.CenterFrequency + MDL.HalfFrequencyBand; }
 		}
 
 		/// <summary>
@@ -1004,8 +1004,8 @@ namespace ConfRadio
 			{
 				// If no channel is Rx-enabled, the step skips instead of sending a channel that
 				// would be invalid.
-				var frequency = RadioFrequencyChannel.FindFirstRxEnabled(frequencies);
-				if (frequency != null)
+				var channel = RadioFrequencyChannel.FindFirstRxEnabled(frequencies);
+				if (channel != null)
 				{
 					OutputText(Resources.Radio.SetChannelNumberByDefault);
 
@@ -1016,7 +1016,7 @@ namespace ConfRadio
 					DataBuffer = new DataBufferAt("O", "E");
 
 					// Set radio frenquency
-					SendRequest(MDL.CommandSet(201, (double)frequency.Channel, "00"));
+					SendRequest(MDL.CommandSet(201, (double)channel.Channel, "00"));
 					return ResponseStatus.PENDING;
 				}
 

@@ -12,15 +12,15 @@ namespace ConfRadio
         /// Defaults here match the DefaultValue attributes below; the property grid treats a value
         /// equal to its DefaultValue as unchanged, so keep each pair in step.
         /// </summary>
-        protected double centerFrequency = 444.0;
-        protected double lastCenterFrequency = 444.0;
+        protected double centerFrequency = MDL.DefaultCenterFrequency;
+        protected double lastCenterFrequency = MDL.DefaultCenterFrequency;
         protected string owner = "";                            // 32 characters maximum
         protected ProtocolEnum protocol = ProtocolEnum.DSNP;
         protected AirlinkSpeedEnum airlinkSpeed = AirlinkSpeedEnum.RF4800;
         protected int channelNumber;
         protected SquelchLevel squelch = SquelchLevel.Medium;
         protected string firmwareVersion = "";                  // Firmware Revision Number
-        protected string serialNumber = "00000000000";          // Serial Number stored in the EEPROM and used with the modem. Value set at the factory.
+        protected string serialNumber = MDL.UndefinedSerialNumber;          // Serial Number stored in the EEPROM and used with the modem. Value set at the factory.
         protected bool setSerialNumber = false;
         /// <summary>
         /// Zero ticks means no configuration has been recorded yet; GetProperties hides the row
@@ -33,7 +33,7 @@ namespace ConfRadio
         [Description("Please check that this frequency matches your equipment and modify it only if necessary")]
         [DisplayName("Center Frequency")]
         [Browsable(true)]
-        [DefaultValue(444.000)]
+        [DefaultValue(MDL.DefaultCenterFrequency)]
         public override double CenterFrequency
         {
             get { return centerFrequency; }
@@ -127,7 +127,7 @@ namespace ConfRadio
         // Serial Number
         [Browsable(true)] 
         [DisplayName("Serial Number")]
-        [DefaultValue("00000000000")]
+        [DefaultValue(MDL.UndefinedSerialNumber)]
         public override string SerialNumber
         {
             get { return serialNumber; }
@@ -169,7 +169,7 @@ namespace ConfRadio
             // survives Clear otherwise.
             if (setSerialNumber)
             {
-                serialNumber = "00000000000";
+                serialNumber = MDL.UndefinedSerialNumber;
             }
         }
 

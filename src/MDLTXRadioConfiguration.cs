@@ -62,9 +62,9 @@ namespace ConfRadio
         protected override RadioParameters GetParameters() { return mdlTxParameters; }
 
         /// <summary>Lowest possible frequency.</summary>
-        public override double LowestFrequency { get { return Parameters.CenterFrequency - 3; } }
+        public override double LowestFrequency { get { return Parameters.CenterFrequency - MDL.HalfFrequencyBand; } }
         /// <summary>Highest possible frequency.</summary>
-        public override double HighestFrequency { get { return Parameters.CenterFrequency + 3; } }
+        public override double HighestFrequency { get { return Parameters.CenterFrequency + MDL.HalfFrequencyBand; } }
 
         /// <summary>Set the TX list of programming steps.</summary>
         protected override void SetProgrammingSteps()
@@ -114,7 +114,7 @@ namespace ConfRadio
             AddProgrammingStep(ProgrammingStepEnum.RadioGetIdentification);
             // DETECTOK marks the end of the read phase, once all the radio's settings are known.
             AddProgrammingStep(ProgrammingStepEnum.RadioGetDateOfLastConfig, ResponseStatus.DETECTOK);
-            // Frequency and bandwidth are written only for Expert users. The channel table and TX
+            // Frequency and bandwidth are written only for Manufacturer users. The channel table and TX
             // power are written for every level except EndUser.
             if (User.CurrentUser.Level == UserLevelEnum.Manufacturer)
                 AddProgrammingStep(ProgrammingStepEnum.RadioSetFrequencyBW);
@@ -187,7 +187,7 @@ namespace ConfRadio
             // A channel is valid only if it maps to an index inside Frequencies and that entry has
             // RX or TX enabled. A negative id from GetFrequencyId fails the range check before the
             // list is indexed.
-            return (channelId >= 0 && channelId < Frequencies.Count && (Frequencies[(int)channelId].RXEnabled || Frequencies[(int)channelId].TXEnabled));
+            return (channelId >= 0 && channelId < Frequencies.Count && (Frequencies[channelId].RXEnabled || Frequencies[channelId].TXEnabled));
         }
 
         /// <summary>Compute the summary.</summary>
@@ -290,7 +290,7 @@ namespace ConfRadio
                 // Operation mode lives at address 249 and is only read when the firmware revision
                 // parses as 1.07 or later. Older or unparsable revisions skip the step instead of
                 // failing.
-                if (MDL.GetSoftwareVersionNumber(Parameters.FirmwareRevision, out version) && version >= 1.07f)
+                if (MDL.GetSoftwareVersionNumber(Parameters.FirmwareRevision, out version) && version >= MDL.RepeaterMinVersion)
                 {
                     OutputText(Resources.Radio.GetOperationMode);
                     // Read failures are allowed to continue, so one unreadable setting does not
@@ -485,7 +485,7 @@ namespace ConfRadio
                 float version;
                 // This uses the same 1.07 firmware gate as RadioGetOperationMode, so mode is never
                 // written to a radio whose revision could not be parsed.
-                if (MDL.GetSoftwareVersionNumber(Parameters.FirmwareRevision, out version) && version >= 1.07f)
+                if (MDL.GetSoftwareVersionNumber(Parameters.FirmwareRevision, out version) && version >= MDL.RepeaterMinVersion)
                 {
                     OutputText(Resources.Radio.SetOperationMode);
                     ContinueOnFailure = true;

@@ -55,12 +55,12 @@ namespace ConfRadio
         {
             // The usable window is 2 MHz either side of the centre frequency, e.g. a centre of
             // 445.0 gives 443.0 to 447.0 MHz.
-            get { return parameters.CenterFrequency - 2.0; }
+            get { return parameters.CenterFrequency - MGL.HalfFrequencyBand; }
         }
 
         public override double HighestFrequency
         {
-            get { return parameters.CenterFrequency + 2.0; }
+            get { return parameters.CenterFrequency + MGL.HalfFrequencyBand; }
         }
 
         public override double ChannelSpacing

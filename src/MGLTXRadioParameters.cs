@@ -27,7 +27,7 @@ namespace ConfRadio
         {
             // Clear sets an explicit 444, not null, so UserCenterFrequency shows a value after a
             // reset.
-            this.centerFrequency = 444;
+            this.centerFrequency = MGL.DefaultCenterFrequency;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace ConfRadio
             get
             {
                 if (!this.centerFrequency.HasValue)
-                    return 444;
+                    return MGL.DefaultCenterFrequency;
                 return this.centerFrequency.Value;
             }
             set
@@ -70,7 +70,7 @@ namespace ConfRadio
         }
 
         [Description("Please check the label on your UHF transmitter and enter here the value of frequency (MHz)")]
-        [DefaultValue(444d)]
+        [DefaultValue(MGL.DefaultCenterFrequency)]
         [DisplayName("Center Frequency")]
         public Double? UserCenterFrequency
         {
