@@ -110,17 +110,17 @@ namespace ConfRadio
                 // SS02000000030003000401xx
 
                 byte[] callSignBytes = BinaryStringToByteArray(fields[7].Substring(4, 2));
-                switch (callSignBytes[0])
+                switch ((SbResponse)callSignBytes[0])
                 {
-                    case 0:
+                    case SbResponse.VALID:
                         int i = 6;
                         callSignBytes = BinaryStringToByteArray(fields[7].Substring(i, fields[7].Length - i - 2));
                         callSign = ByteArrayToString(callSignBytes);
                         return true;
-                    case 1:
+                    case SbResponse.INVALID:
                     default:
                         return false;
-                    case 2:
+                    case SbResponse.NACK:
                         break;
                 }
             }
@@ -143,10 +143,10 @@ namespace ConfRadio
                 if (fields.Length < 8)
                     return false;
                 //    870200500206000000851AFF0EE0250f2c036f
-                byte[] txChannel = BinaryStringToByteArray(fields[7]);
-                switch (txChannel[2])
+                byte[] answer = BinaryStringToByteArray(fields[7]);
+                switch ((SbResponse)answer[2])
                 {
-                    case 0:
+                    case SbResponse.VALID:
                         int start = 6;
                         double frequency = Int32.Parse(fields[7].Substring(start, fields[7].Length - start - 2), System.Globalization.NumberStyles.AllowHexSpecifier);
 
@@ -162,10 +162,10 @@ namespace ConfRadio
                             return true;
                         }
                         return false;
-                    case 1:
+                    case SbResponse.INVALID:
                     default:
                         return false;
-                    case 2:
+                    case SbResponse.NACK:
                         break;
                 }
             }

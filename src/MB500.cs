@@ -21,12 +21,12 @@ namespace ConfRadio
             if (source == null) return false;
 
             // Commas split the reply, and the carriage return is already removed by CheckResponse.
-            string[] fileds = source.Split(new char[] {','});
+            string[] fields = source.Split(new char[] {','});
             // we should have 4 fields, CR is already removed
-            if (fileds.Length < 4) return false;
+            if (fields.Length < 4) return false;
 
             // The third and fourth fields are joined with a space to make the version text.
-            version = fileds[2] + " " + fileds[3];
+            version = fields[2] + " " + fields[3];
             return true;
         }
 

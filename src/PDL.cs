@@ -166,8 +166,6 @@ namespace ConfRadio
                     case SbResponse.INVALID:
                         return false;
                     case SbResponse.VALID:
-                        // New encoding version :
-                        ASCIIEncoding encoding = new ASCIIEncoding();
                         offset = 6;    // Skip replica of request
                         bin = BinaryStringToByteArray(pm500Fields[7].Substring(offset, pm500Fields[7].Length - offset - 2));
                         // Control bytes are turned into readable text by CtrlBytesAsASCII, unlike

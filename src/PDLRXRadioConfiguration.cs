@@ -667,11 +667,11 @@ namespace ConfRadio
 			}
 			else
 			{
-				foreach (AirlinkModulationEnum speed in Enum.GetValues(typeof(AirlinkModulationEnum)))
+				foreach (AirlinkModulationEnum modulation in Enum.GetValues(typeof(AirlinkModulationEnum)))
 				{
-					if (CheckString(status.Response, PacCrest.Response(0xAC, 4, 0xAC, PacCrest.CtrlByte(speed))))
+					if (CheckString(status.Response, PacCrest.Response(0xAC, 4, 0xAC, PacCrest.CtrlByte(modulation))))
 					{
-						Parameters.AirlinkModulation = speed;
+						Parameters.AirlinkModulation = modulation;
 						return ResponseStatus.OK;
 					}
 				}

@@ -366,7 +366,7 @@ namespace ConfRadio
             {
                 // Any reply other than NAK is taken as success, and the rate in use is recorded as
                 // the radio's baud rate.
-                Parameters.BaudRate = (RadioParameters.BaudRateLevel)(baudRateLoopPortX.Current);
+                Parameters.BaudRate = baudRateLoopPortX.Current;
                 return (ResponseStatus.OK);
             }
         }
