@@ -361,8 +361,7 @@ namespace ConfRadio
                 // to the result never reach either input list. Only TX and RX are carried over;
                 // any other channel state, such as the enabled flags, starts from the
                 // RadioFrequencyChannel defaults.
-                RadioFrequencyChannel frequency = new RadioFrequencyChannel(source.Channel);
-                result.Add(frequency);
+                result.Add(new RadioFrequencyChannel(source.Channel));
             }
 
             foreach (RadioFrequencyChannel source in current)
@@ -372,8 +371,7 @@ namespace ConfRadio
                 // both copies to the first match.
                 if (GetFrequencyId(result, source.Channel) == -1)
                 {
-                    RadioFrequencyChannel frequency = new RadioFrequencyChannel(source.Channel);
-                    result.Add(frequency);
+                    result.Add(new RadioFrequencyChannel(source.Channel));
                 }
             }
 
@@ -494,7 +492,7 @@ namespace ConfRadio
                 blockedFrequencies.Clear();
 
                 // read blocked freuqencies from a csv file
-                double dummyDouble = 0.0;
+                double blockedFrequency = 0.0;
 
                 // A missing or unreadable file leaves the list empty. Lines that do not parse as a
                 // double in the current culture are skipped.
@@ -502,9 +500,9 @@ namespace ConfRadio
 
                 foreach (string s in fileData)
                 {
-                    if (double.TryParse(s, out dummyDouble))
+                    if (double.TryParse(s, out blockedFrequency))
                     {
-                        blockedFrequencies.Add(dummyDouble);
+                        blockedFrequencies.Add(blockedFrequency);
                     }
                 }
             }
@@ -566,8 +564,8 @@ namespace ConfRadio
 			{
 				try
 				{
-                    Assembly thisAssemly = GetType().Assembly;
-					Attribute attr = Attribute.GetCustomAttribute(thisAssemly, typeof(AssemblyCompanyAttribute));
+                    Assembly thisAssembly = GetType().Assembly;
+					Attribute attr = Attribute.GetCustomAttribute(thisAssembly, typeof(AssemblyCompanyAttribute));
 					if (attr != null) return ((AssemblyCompanyAttribute)(attr)).Company.Trim();
 				}
 				catch
@@ -587,8 +585,8 @@ namespace ConfRadio
 				// under the roaming AppData folder and the company name.
 				if (string.IsNullOrEmpty(logFileFolder))
 				{
-					string dummy = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CompanyName);
-					logFileFolder = Path.Combine(dummy, "ConfRadio");
+					string companyFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), CompanyName);
+					logFileFolder = Path.Combine(companyFolder, "ConfRadio");
 				}
 
 				return logFileFolder;
@@ -636,14 +634,14 @@ namespace ConfRadio
 			// spacing. 430.0100 gives 4300100, leaving 100, so it is out of channel spacing. The
 			// products are rounded, so a value whose double is a hair below the exact step keeps
 			// its last unit.
-			int dummyInt = (int)Math.Round(value * 10000.0);
-			int dummyInt2 = (int)Math.Round(AllowedFineTuning * 10000.0);
-			int dummyInt3 = 0;
+			int scaledValue = (int)Math.Round(value * 10000.0);
+			int scaledStep = (int)Math.Round(AllowedFineTuning * 10000.0);
+			int remainder = 0;
 
 			// The divisor comes from AllowedFineTuning. An override that returns less than 0.0001
 			// truncates to zero, and DivRem then throws DivideByZeroException.
-			Math.DivRem(dummyInt, dummyInt2, out dummyInt3);
-			if (dummyInt3 != 0) return CheckFrequencyState.OutOfChannelSpacing;
+			Math.DivRem(scaledValue, scaledStep, out remainder);
+			if (remainder != 0) return CheckFrequencyState.OutOfChannelSpacing;
 
 			return CheckFrequencyState.OK;
 		}
@@ -655,8 +653,7 @@ namespace ConfRadio
 
 		public string GetBlockedFrequencyListAsText()
 		{
-			Converter<double, string> getFrequencyDelegate = new Converter<double, string>(RadioConfiguration.GetFrequencyAsTextWithUnit);
-			string[] items = BlockedFrequencies.ConvertAll<string>(getFrequencyDelegate).ToArray();
+			string[] items = BlockedFrequencies.ConvertAll<string>(RadioConfiguration.GetFrequencyAsTextWithUnit).ToArray();
 
 			int number = items.Length;
 
@@ -1122,7 +1119,7 @@ namespace ConfRadio
 
 		protected void CreateLog()
 		{
-			bool flag = true;
+			bool startNewLog = true;
 			bool needsToBeBackuped = false;
 
 			try
@@ -1132,14 +1129,14 @@ namespace ConfRadio
 				// (204800 bytes). A large log is first moved to .bak, replacing any older .bak, so
 				// at most two generations are kept. Otherwise the run is appended after a line of
 				// 80 dashes.
-				flag = (!info.Exists) || (info.Length > 204800);
-				needsToBeBackuped = flag && info.Exists;
+				startNewLog = (!info.Exists) || (info.Length > 204800);
+				needsToBeBackuped = startNewLog && info.Exists;
 			}
 			catch {}
 
 			if (needsToBeBackuped) BackupLog();
 
-			if (flag)
+			if (startNewLog)
 			{
 				try
 				{
