@@ -175,10 +175,7 @@ namespace ConfRadio
                     try
                     {
                         Icon icon = global::ConfRadio.Properties.Resources.BtIcon;
-                        Rectangle tmpRect;
-                        Rectangle itemRect = e.Bounds;
-                        tmpRect = new Rectangle(itemRect.Right - icon.Width, e.Bounds.Top, icon.Width, e.Bounds.Height);
-                        e.Graphics.DrawIconUnstretched(icon, tmpRect);
+                        e.Graphics.DrawIconUnstretched(icon, new Rectangle(e.Bounds.Right - icon.Width, e.Bounds.Top, icon.Width, e.Bounds.Height));
                     }
                     catch
                     {

@@ -710,8 +710,7 @@ namespace ConfRadio
 		{
 			try
 			{
-				string contenu = Clipboard.GetText();
-				string[] lines = contenu.Split('\n');
+				string[] lines = Clipboard.GetText().Split('\n');
 
 				int i = frequenciesDataGridView.CurrentCell.RowIndex;
 				int j = frequenciesDataGridView.CurrentCell.ColumnIndex;
