@@ -96,46 +96,46 @@ namespace ConfRadio
         {
             ADLRXOLabTestParameters parameters = this.Parameters as ADLRXOLabTestParameters;
             LabTestStep step = (LabTestStep)requestID;
-            ProgrammingStatus e = new ProgrammingStatus();
+            ProgrammingStatus status = new ProgrammingStatus();
 
-            e.Sending = true;
+            status.Sending = true;
 
             switch (step)
             {
                 case LabTestStep.TestConnection:
-                    UnitGetPortToPC(e);
+                    UnitGetPortToPC(status);
                     break;
 
                 case LabTestStep.InitRadio:
-                    UnitInitRadio(e);
+                    UnitInitRadio(status);
                     break;
 
                 case LabTestStep.SelectRadio:
-                    UnitSelectRadio(e);
+                    UnitSelectRadio(status);
                     break;
 
                 case LabTestStep.CheckRadio:
-                    UnitCheckRadio(e);
+                    UnitCheckRadio(status);
                     break;
 
                 case LabTestStep.SetRadioCommandMode:
-                    UnitSetRadioCommandMode(e);
+                    UnitSetRadioCommandMode(status);
                     break;
 
                 case LabTestStep.GetBandWidth:
-                    RadioGetFrequencyBW(e);
+                    RadioGetFrequencyBW(status);
                     break;
 
                 case LabTestStep.GetChannelTable:
-                    RadioGetChannelTable(e);
+                    RadioGetChannelTable(status);
                     break;
 
                 case LabTestStep.GetChannelSpacing:
-                    RadioGetChannelSpacing(e);
+                    RadioGetChannelSpacing(status);
                     break;
 
                 case LabTestStep.BackToDataMode:
-                    RadioSetNormalMode(e);
+                    RadioSetNormalMode(status);
                     break;
 
                 case LabTestStep.InitFrequencyLoop:
@@ -166,19 +166,19 @@ namespace ConfRadio
                     break;
 
                 case LabTestStep.SwitchToCommandMode:
-                    UnitSetRadioCommandMode(e);
+                    UnitSetRadioCommandMode(status);
                     break;
 
                 case LabTestStep.SetChannelTable:
-                    RadioSetChannelTable(e);
+                    RadioSetChannelTable(status);
                     break;
 
                 case LabTestStep.SetChannelNumber:
-                    RadioSetChannelNumber(e);
+                    RadioSetChannelNumber(status);
                     break;
 
                 case LabTestStep.SwitchToDataMode:
-                    RadioSetNormalMode(e);
+                    RadioSetNormalMode(status);
                     break;
 
                 case LabTestStep.Wait:
@@ -236,55 +236,55 @@ namespace ConfRadio
         {
             ADLRXOLabTestParameters parameters = this.Parameters as ADLRXOLabTestParameters;
             LabTestStep step = (LabTestStep)requestID;
-            ProgrammingStatus e = new ProgrammingStatus();
+            ProgrammingStatus status = new ProgrammingStatus();
 
-            e.Sending = false;
-            e.Response = response;
+            status.Sending = false;
+            status.Response = response;
 
             switch (step)
             {
                 case LabTestStep.TestConnection:
-                    if (!Succeeded(UnitGetPortToPC(e)))
+                    if (!Succeeded(UnitGetPortToPC(status)))
                         return ResponseStatus.NOK;
                     return ResponseStatus.CONNECTOK;
 
                 case LabTestStep.InitRadio:
-                    return UnitInitRadio(e);
+                    return UnitInitRadio(status);
 
                 case LabTestStep.SelectRadio:
-                    return UnitSelectRadio(e);
+                    return UnitSelectRadio(status);
 
                 case LabTestStep.CheckRadio:
-                    return UnitCheckRadio(e);
+                    return UnitCheckRadio(status);
 
                 case LabTestStep.SetRadioCommandMode:
-                    return UnitSetRadioCommandMode(e);
+                    return UnitSetRadioCommandMode(status);
 
                 case LabTestStep.GetBandWidth:
-                    return RadioGetFrequencyBW(e);
+                    return RadioGetFrequencyBW(status);
 
                 case LabTestStep.GetChannelTable:
-                    return RadioGetChannelTable(e);
+                    return RadioGetChannelTable(status);
 
                 case LabTestStep.GetChannelSpacing:
-                    return RadioGetChannelSpacing(e);
+                    return RadioGetChannelSpacing(status);
 
                 case LabTestStep.BackToDataMode:
-                    if (!Succeeded(RadioSetNormalMode(e)))
+                    if (!Succeeded(RadioSetNormalMode(status)))
                         return ResponseStatus.NOK;
                     return ResponseStatus.DETECTOK;
 
                 case LabTestStep.SwitchToCommandMode:
-                    return UnitSetRadioCommandMode(e);
+                    return UnitSetRadioCommandMode(status);
 
                 case LabTestStep.SetChannelTable:
-                    return RadioSetChannelTable(e);
+                    return RadioSetChannelTable(status);
 
                 case LabTestStep.SetChannelNumber:
-                    return RadioSetChannelNumber(e);
+                    return RadioSetChannelNumber(status);
 
                 case LabTestStep.SwitchToDataMode:
-                    return RadioSetNormalMode(e);
+                    return RadioSetNormalMode(status);
 
                 case LabTestStep.Wait:
                     // CurrentRequestStage counts the repeats of the Wait step; the step ends once
@@ -296,7 +296,7 @@ namespace ConfRadio
                 case LabTestStep.GetRSSILevel:
                     
                     // Is buffer different from NAK
-                    string msg = PM500.CheckResponse(e.Response);
+                    string msg = PM500.CheckResponse(status.Response);
                     if (msg == null || msg == "$PASHR,NAK")
                         return ResponseStatus.NOK;
 

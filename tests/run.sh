@@ -8,6 +8,6 @@ dotnet build ConfRadio.slnx
 gcc -shared -fPIC -o stubs/ptyshim/ptyshim.so stubs/ptyshim/ptyshim.c -ldl
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xvfb-run -a env LD_PRELOAD="$PWD/stubs/ptyshim/ptyshim.so" bash -c '
-mono "$0" "$1" -parallel none -class ConfRadio.Tests.PacificCrestJobTests & pc=$!
+mono "$0" "$1" -parallel none -class ConfRadio.Tests.PacificCrestJobTests & pacific_pid=$!
 mono "$0" "$1" -parallel none -noclass ConfRadio.Tests.PacificCrestJobTests; rest=$?
-wait $pc && exit $rest' "$runner" tests/ConfRadio.Tests/bin/Debug/net48/ConfRadio.Tests.dll
+wait $pacific_pid && exit $rest' "$runner" tests/ConfRadio.Tests/bin/Debug/net48/ConfRadio.Tests.dll

@@ -49,8 +49,7 @@ namespace ConfRadio.Tests
                 Wizard.Program(sheet, line);
                 sheet.Close();
             }
-            string output = Path.Combine(Path.GetDirectoryName(inputFileName), "freqs_output.txt");
-            return File.ReadAllLines(output);
+            return File.ReadAllLines(Path.Combine(Path.GetDirectoryName(inputFileName), "freqs_output.txt"));
         }
 
         /// <summary>Each frequency gets one line, frequency then level; nearer the stand-in's centre reads stronger.</summary>
@@ -66,7 +65,7 @@ namespace ConfRadio.Tests
             Assert.True(levels[0] > levels[1], string.Join(" ", lines));
         }
 
-        static string Frequencies(Line line, params double[] values)
+        static string FrequencyFile(Line line, params double[] values)
         {
             string file = Path.Combine(line.Folder, "freqs.txt");
             File.WriteAllLines(file, values.Select(v => v.ToString()));
@@ -79,7 +78,7 @@ namespace ConfRadio.Tests
             // The lab test talks AT straight to the radio on the bench.
             using (var line = new Line("None", "MDL"))
             {
-                string input = Frequencies(line, 444.0, 445.0);
+                string input = FrequencyFile(line, 444.0, 445.0);
                 var lines = LabTest(new MDLRXLabTest(), line, input, p =>
                 {
                     var lab = (MDLRXLabTestParameters)p;
@@ -97,7 +96,7 @@ namespace ConfRadio.Tests
         {
             using (var line = new Line("PM800", model))
             {
-                string input = Frequencies(line, 444.0, 445.5);
+                string input = FrequencyFile(line, 444.0, 445.5);
                 var test = model == "XDL" ? new ADLRXOLabTest().AsXDL() : new ADLRXOLabTest();
                 var lines = LabTest(test, line, input, p => ((ADLRXOLabTestParameters)p).InputFileName = input);
                 AssertMeasured(lines, 444.0, 445.5);
