@@ -467,11 +467,8 @@ namespace ConfRadio
 
 		private void defaultValuesButton_Click(object sender, System.EventArgs e)
 		{
+			// Clear recomputes the modulation itself, and leaves FEC Off.
 			ConfigurationSheet.SelectedRadioConfiguration.Parameters.Clear();
-			// Clear writes the fields, so the modulation and FEC that follow from them are updated
-			// here, as OnSetActive does.
-			ConfigurationSheet.SelectedRadioConfiguration.Parameters.UpdateModulation();
-			ConfigurationSheet.SelectedRadioConfiguration.Parameters.UpdateFEC();
 			// The grid reads the cleared values again (Mono ignores SelectedObject set to the
 			// object it already shows).
 			radioParametersPropertyGrid.Refresh();
