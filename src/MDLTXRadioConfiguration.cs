@@ -114,8 +114,8 @@ namespace ConfRadio
             AddProgrammingStep(ProgrammingStepEnum.RadioGetIdentification);
             // DETECTOK marks the end of the read phase, once all the radio's settings are known.
             AddProgrammingStep(ProgrammingStepEnum.RadioGetDateOfLastConfig, ResponseStatus.DETECTOK);
-            // Frequency and bandwidth are written only for Manufacturer users. The channel table and TX
-            // power are written for every level except EndUser.
+            // Frequency and bandwidth are written only for Manufacturer users. The channel table
+            // and TX power are written for every level except EndUser.
             if (User.CurrentUser.Level == UserLevelEnum.Manufacturer)
                 AddProgrammingStep(ProgrammingStepEnum.RadioSetFrequencyBW);
             if (User.CurrentUser.Level != UserLevelEnum.EndUser)
